@@ -1231,13 +1231,13 @@ public class MainMenuScene : BaseGameScene
     {
         if(_adManager.IsNativeAdLoaded(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX))
         {
-            _adManager.ShowNativeAd(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX, _shown: true);
+            _adManager.ShowNativeAd(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX, isShow: true);
         }
     }
 
     public void HideNativeBanner()
     {
-        _adManager.ShowNativeAd(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX, _shown: false);
+        _adManager.ShowNativeAd(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX, isShow: false);
     }
 
     public void LoadNativeBanner()

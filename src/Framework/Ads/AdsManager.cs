@@ -547,7 +547,7 @@ public class AdsManager : MonoBehaviour
 
     }
 
-    public void sendAppsFlyerAdViewEvent(string view_complete, string content_type, string ad_id)
+    public void sendAppsFlyerAdViewEvent(string view_complete, string content_type, string ad_id = "")
     {
         //Create a map
         Dictionary<string, string> eventValueBanner = new Dictionary<string, string>();

@@ -1,0 +1,84 @@
+// The engine's part: builds what the GameCore prefab and the scenes would hold in the editor.
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Zenject;
+
+public static class Scenes
+{
+	// The GameCore prefab: every component PhoenixInstaller binds, plus ServicesManager.
+	public static GameObject BuildGameCore()
+	{
+		GameObject core = EngineHost.CreatePrefab("GameCore");
+		core.AddComponent<NetworkManager>();
+		core.AddComponent<AccountManager>();
+		core.AddComponent<GameManager>();
+		core.AddComponent<SceneController>();
+		AudioController audio = core.AddComponent<AudioController>();
+		audio.audioSource = core.AddComponent<AudioSource>();
+		audio.volumeDown = new AudioMixerSnapshot();
+		audio.volumeUp = new AudioMixerSnapshot();
+		GameObject element = EngineHost.CreatePrefab("AudioElement");
+		audio.prefab = element.AddComponent<AudioElement>();
+		audio.prefab.audioSource = element.AddComponent<AudioSource>();
+		audio.sfxClip = new AudioClip[0];
+		core.AddComponent<AdsManager>();
+		core.AddComponent<AnalyticsManager>();
+		core.AddComponent<GameInputController>();
+		core.AddComponent<CaldeZa.PhoenixSDK>();
+		core.AddComponent<SaveManager>();
+		core.AddComponent<CloudSaveManager>();
+		core.AddComponent<FacebookManager>();
+		core.AddComponent<WebviewManager>();
+		core.AddComponent<IAPManager>();
+		core.AddComponent<PushNotificationManager>();
+		core.AddComponent<ServicesManager>();
+		return core;
+	}
+
+	// A scene root holding the SceneContext with the PhoenixInstaller, and the canvas.
+	public static GameObject BuildContext(GameObject gameCore)
+	{
+		GameObject context = new GameObject("SceneContext");
+		PhoenixInstaller installer = context.AddComponent<PhoenixInstaller>();
+		installer.gameCore = gameCore;
+		context.AddComponent<SceneContext>().installers.Add(installer);
+		GameObject canvas = new GameObject("Canvas");
+		canvas.tag = "Canvas";
+		canvas.AddComponent<Canvas>();
+		return canvas;
+	}
+
+	public static void Register(GameObject gameCore)
+	{
+		EngineHost.RegisterScene("Splash", () =>
+		{
+			BuildContext(gameCore);
+			new GameObject("SplashScene").AddComponent<SplashScene>();
+		});
+		EngineHost.RegisterScene("Game", () =>
+		{
+			GameObject canvas = BuildContext(gameCore);
+			GameObject screen = new GameObject("GameScreen");
+			screen.transform.SetParent(canvas.transform);
+			GameObject fps = new GameObject("FPS");
+			fps.transform.SetParent(canvas.transform);
+			PhoenixManager phoenix = new GameObject("PhoenixManager").AddComponent<PhoenixManager>();
+			phoenix.mainTexture = screen.AddComponent<RawImage>();
+			phoenix.txtFPS = fps.AddComponent<Text>();
+		});
+	}
+
+	// The emulator frame as the screen shows it: the top-left 320x224 of the texture, rows flipped
+	// back from Unity's bottom-first order.
+	public static Texture2D ScreenShot(PhoenixManager phoenix)
+	{
+		Texture2D texture = (Texture2D)phoenix.mainTexture.texture;
+		int width = phoenix.videoHandler.WIDTH, height = phoenix.videoHandler.HEIGHT;
+		Texture2D shot = new Texture2D(width, height, TextureFormat.RGBA32, false);
+		for (int y = 0; y < height; y++)
+			for (int x = 0; x < width; x++)
+				shot.SetPixel(x, y, texture.GetPixel(x, texture.height - 1 - y));
+		return shot;
+	}
+}
