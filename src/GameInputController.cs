@@ -67,20 +67,17 @@ public class GameInputController : MonoBehaviour
 		ClearKeys();
 		List<InputDevice> devices = InputManager.Devices;
 
+		// Every control is read each frame, so a press counts as new on its own frame only.
 		// Mapping works under the pause dialog too.
-		if (mOnDevicePressed != null)
+		for (int i = 0; i < devices.Count; i++)
 		{
-			for (int i = 0; i < devices.Count; i++)
+			if (WasAnyPressed(devices[i]) && mOnDevicePressed != null)
 			{
-				if (WasAnyPressed(devices[i]))
-				{
-					mOnDevicePressed(i, devices[i]);
-				}
+				mOnDevicePressed(i, devices[i]);
 			}
-			return;
 		}
 
-		if (!isEnableUpdate)
+		if (mOnDevicePressed != null || !isEnableUpdate)
 		{
 			return;
 		}
@@ -199,14 +196,12 @@ public class GameInputController : MonoBehaviour
 
 	static bool WasAnyPressed(InputDevice device)
 	{
+		bool isPressed = false;
 		foreach (InputControlType controlType in CONTROL_TYPES)
 		{
-			if (device.GetControl(controlType).WasPressed)
-			{
-				return true;
-			}
+			isPressed |= device.GetControl(controlType).WasPressed;
 		}
-		return false;
+		return isPressed;
 	}
 
 	static InputControlType Swap(InputControlType value, InputControlType first, InputControlType second)
