@@ -17,6 +17,9 @@ public abstract class EngineTest : IDisposable
 		EngineHost.Reset();
 		if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
 		Directory.CreateDirectory(DataPath);
+		// AdsManager.Init fills these once per process; each test's GameCore runs it again.
+		foreach (var f in typeof(Framework.Ads.Configuration).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+			if (f.GetValue(null) is System.Collections.IDictionary d) d.Clear();
 	}
 
 	public void Dispose() { EngineHost.Reset(); }

@@ -6,6 +6,8 @@ public static class AppsFlyer
 {
 	static readonly List<KeyValuePair<string, Dictionary<string, string>>> events = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
+	static AppsFlyer() { EngineHost.Resetting += () => { events.Clear(); DevKey = AppId = null; IsDebug = false; }; }
+
 	public static string DevKey { get; private set; }
 	public static string AppId { get; private set; }
 	public static bool IsDebug { get; private set; }

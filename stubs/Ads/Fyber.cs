@@ -13,6 +13,8 @@ namespace FyberPlugin
 		internal static Fyber started;
 		internal string appId, securityToken;
 
+		static Fyber() { EngineHost.Resetting += () => started = null; }
+
 		public static Fyber With(string appId) { return new Fyber { appId = appId }; }
 
 		public Fyber WithSecurityToken(string securityToken) { this.securityToken = securityToken; return this; }
@@ -105,6 +107,8 @@ namespace FyberPlugin
 		public static event Action<AdFormat> AdNotAvailable;
 		public static event Action<Ad> AdStarted;
 		public static event Action<AdResult> AdFinished;
+
+		static FyberCallback() { EngineHost.Resetting += () => { NativeError = null; RequestFail = null; AdAvailable = AdStarted = null; AdNotAvailable = null; AdFinished = null; }; }
 
 		internal static void Error(string m) { NativeError?.Invoke(m); }
 		internal static void Fail(RequestError e) { RequestFail?.Invoke(e); }

@@ -10,6 +10,14 @@ public static class MoPubManager
 	public static event Action<string> onInterstitialLoadedEvent, onInterstitialFailedEvent, onInterstitialShownEvent,
 		onInterstitialClickedEvent, onInterstitialDismissedEvent, onInterstitialExpiredEvent;
 
+	static MoPubManager()
+	{
+		EngineHost.Resetting += () => onAdLoadedEvent = null;
+		EngineHost.Resetting += () => onAdFailedEvent = onAdClickedEvent = onAdExpandedEvent = onAdCollapsedEvent = null;
+		EngineHost.Resetting += () => onInterstitialLoadedEvent = onInterstitialFailedEvent = onInterstitialShownEvent =
+			onInterstitialClickedEvent = onInterstitialDismissedEvent = onInterstitialExpiredEvent = null;
+	}
+
 	internal static void InterstitialLoaded(string id) { onInterstitialLoadedEvent?.Invoke(id); }
 	internal static void InterstitialFailed(string msg) { onInterstitialFailedEvent?.Invoke(msg); }
 	internal static void InterstitialShown(string id) { onInterstitialShownEvent?.Invoke(id); }
@@ -21,6 +29,8 @@ public static class MoPub
 	// ad unit id -> loaded (registered units only)
 	static readonly Dictionary<string, bool> interstitials = new Dictionary<string, bool>();
 	static readonly List<string> destroyedBanners = new List<string>();
+
+	static MoPub() { EngineHost.Resetting += () => { interstitials.Clear(); destroyedBanners.Clear(); }; }
 
 	// Banner ad unit ids passed to destroyBanner, in call order.
 	public static IReadOnlyList<string> DestroyedBanners { get { return destroyedBanners; } }

@@ -8,6 +8,7 @@ namespace NoahPass.Net
 		static NoahHandler instance;
 		string secretKey;
 
+		static NoahHandler() { EngineHost.Resetting += () => instance = null; }
 		public static NoahHandler Instance { get { return instance ?? (instance = new NoahHandler()); } }
 		public static bool NoahDebug { get; set; }
 		public bool IsAvailable { get; private set; }

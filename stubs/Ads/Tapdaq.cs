@@ -17,6 +17,8 @@ namespace Tapdaq
 		public static event Action<TDAdEvent> AdAvailable, AdNotAvailable, AdClosed;
 		public static event Action TapdaqConfigLoaded;
 
+		static TDCallbacks() { EngineHost.Resetting += () => { AdAvailable = AdNotAvailable = AdClosed = null; TapdaqConfigLoaded = null; }; }
+
 		internal static void Available(TDAdEvent e) { AdAvailable?.Invoke(e); }
 		internal static void NotAvailable(TDAdEvent e) { AdNotAvailable?.Invoke(e); }
 		internal static void Closed(TDAdEvent e) { AdClosed?.Invoke(e); }
@@ -46,6 +48,8 @@ namespace Tapdaq
 		static bool inited, moreAppsReady;
 		static TDMoreAppsConfig moreAppsConfig;
 		static readonly HashSet<string> readyTags = new HashSet<string>();
+
+		static AdManager() { EngineHost.Resetting += () => { inited = moreAppsReady = false; moreAppsConfig = null; readyTags.Clear(); }; }
 
 		public static void Init()
 		{

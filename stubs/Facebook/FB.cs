@@ -45,6 +45,8 @@ namespace Facebook.Unity
 		static readonly List<Uri> shared = new List<Uri>();
 		static readonly List<Uri> invites = new List<Uri>();
 		// Host side: what the code uploaded (photo id and the form body), the links it shared and the app links it sent as invites.
+		static FB() { EngineHost.Resetting += () => { uploads.Clear(); shared.Clear(); invites.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
+
 		public static IReadOnlyList<(string id, byte[] data)> Uploads { get { return uploads; } }
 		public static IReadOnlyList<Uri> SharedLinks { get { return shared; } }
 		public static IReadOnlyList<Uri> Invites { get { return invites; } }

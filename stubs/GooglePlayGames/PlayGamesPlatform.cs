@@ -51,6 +51,7 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform : ISocialPlatform
 	{
 		static PlayGamesPlatform instance;
+		static PlayGamesPlatform() { EngineHost.Resetting += () => instance = null; }
 		public static PlayGamesPlatform Instance { get { return instance ?? (instance = new PlayGamesPlatform()); } }
 		public static bool DebugLogEnabled { get; set; }
 

@@ -83,6 +83,8 @@ namespace InControl
 		public static readonly List<InputDevice> Devices = new List<InputDevice>();
 		static InputDevice active;
 
+		static InputManager() { EngineHost.Resetting += () => { Devices.Clear(); active = null; }; }
+
 		public static InputDevice ActiveDevice
 		{
 			get { return active ?? (Devices.Count > 0 ? Devices[0] : InputDevice.Null); }

@@ -57,6 +57,13 @@ namespace OnePF
 		public static event Action<Purchase> consumePurchaseSucceededEvent;
 		public static event Action<string> consumePurchaseFailedEvent;
 
+		static OpenIABEventManager()
+		{
+			EngineHost.Resetting += () => { billingSupportedEvent = null; queryInventorySucceededEvent = null; purchaseSucceededEvent = consumePurchaseSucceededEvent = null; };
+			EngineHost.Resetting += () => billingNotSupportedEvent = queryInventoryFailedEvent = consumePurchaseFailedEvent = null;
+			EngineHost.Resetting += () => purchaseFailedEvent = null;
+		}
+
 		internal static void BillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
 		internal static void InventoryReady(Inventory i) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(i); }
 		internal static void Purchased(Purchase p) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(p); }
@@ -72,6 +79,8 @@ namespace OnePF
 		static readonly HashSet<string> buyable = new HashSet<string>();
 		static readonly Dictionary<string, Purchase> owned = new Dictionary<string, Purchase>();
 		static Options options;
+
+		static OpenIAB() { EngineHost.Resetting += () => { storeSkus.Clear(); buyable.Clear(); owned.Clear(); options = null; }; }
 
 		// Test hook only (nothing in the project calls it): the store lets this SKU be bought; the purchase then succeeds and the SKU is owned.
 		public static void TestAllowPurchase(string sku) { buyable.Add(sku); }

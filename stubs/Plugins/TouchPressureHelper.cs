@@ -2,6 +2,7 @@
 public class TouchPressureHelper
 {
 	static TouchPressureHelper instance;
+	static TouchPressureHelper() { UnityEngine.EngineHost.Resetting += () => { instance = null; TestSupported = false; TestForce = 0; }; }
 	public static TouchPressureHelper Instance { get { return instance ?? (instance = new TouchPressureHelper()); } }
 
 	// Test hooks: whether the device reports pressure, and the force of every held touch (0 = not pressed, 1 = the maximum).

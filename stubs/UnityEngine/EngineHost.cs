@@ -110,6 +110,9 @@ namespace UnityEngine
 			return g;
 		}
 
+		// Raised by Reset, so stand-ins with static state start over as well.
+		public static event Action Resetting;
+
 		public static void Reset()
 		{
 			foreach (GameObject g in objects.Where(o => o.transform.m_Parent == null).Concat(prefabs).ToArray()) Kill(g);
@@ -125,6 +128,7 @@ namespace UnityEngine
 			Handheld.Movies.Clear();
 			Audio.AudioMixerSnapshot.Current = null;
 			Social.Active = new Social.Local();
+			Resetting?.Invoke();
 		}
 
 		// Scene loading: every object not kept by DontDestroyOnLoad goes, then the builder runs with Awake deferred.
