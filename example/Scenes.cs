@@ -1,4 +1,6 @@
 // The engine's part: builds what the GameCore prefab and the scenes would hold in the editor.
+using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -12,7 +14,10 @@ public static class Scenes
 		GameObject core = EngineHost.CreatePrefab("GameCore");
 		core.AddComponent<NetworkManager>();
 		core.AddComponent<AccountManager>();
-		core.AddComponent<GameManager>();
+		GameManager gameManager = core.AddComponent<GameManager>();
+		gameManager.Dialog2Buttons = Dialog<Dialog2Buttons>();
+		gameManager.DialogConfirmation = Dialog<DialogConfirmation>();
+		gameManager.DialogLoading = Dialog<DialogLoading>();
 		core.AddComponent<SceneController>();
 		AudioController audio = core.AddComponent<AudioController>();
 		audio.audioSource = core.AddComponent<AudioSource>();
@@ -34,6 +39,24 @@ public static class Scenes
 		core.AddComponent<PushNotificationManager>();
 		core.AddComponent<ServicesManager>();
 		return core;
+	}
+
+	// A dialog prefab whose UI fields (Text, Image, Button..., GameObject) point at children named
+	// after them, as the editor would wire them.
+	public static T Dialog<T>() where T : MonoBehaviour
+	{
+		GameObject root = EngineHost.CreatePrefab(typeof(T).Name);
+		T dialog = root.AddComponent<T>();
+		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type t = f.FieldType;
+			if (t != typeof(GameObject) && t.Namespace != "UnityEngine.UI" || t.IsAbstract || f.GetValue(dialog) != null)
+				continue;
+			GameObject child = new GameObject(f.Name);
+			child.transform.SetParent(root.transform);
+			f.SetValue(dialog, t == typeof(GameObject) ? child : (object)child.AddComponent(t));
+		}
+		return dialog;
 	}
 
 	// A scene root holding the SceneContext with the PhoenixInstaller, and the canvas.
