@@ -89,6 +89,11 @@ public static class Scenes
 			PhoenixManager phoenix = new GameObject("PhoenixManager").AddComponent<PhoenixManager>();
 			phoenix.mainTexture = screen.AddComponent<RawImage>();
 			phoenix.txtFPS = fps.AddComponent<Text>();
+			// The touch controls: InControl's TouchManager with the start button among its children.
+			GameObject touch = new GameObject("TouchManager");
+			touch.transform.SetParent(canvas.transform);
+			touch.AddComponent<InControl.TouchManager>();
+			new GameObject("TouchButtonStart").transform.SetParent(touch.transform);
 		});
 	}
 

@@ -31,6 +31,11 @@ public class GameInputController : MonoBehaviour
 		InputControlType.LeftStickUp, InputControlType.LeftStickDown, InputControlType.LeftStickLeft, InputControlType.LeftStickRight
 	};
 
+	// What the touch buttons A, B, C and Start (TouchButtonStart) set on the touch device; its d-pad sets DPad*.
+	static readonly InputControlType[] TOUCH_BUTTONS = {
+		InputControlType.Action1, InputControlType.Action2, InputControlType.Action3, InputControlType.Start
+	};
+
 	static readonly Array CONTROL_TYPES = Enum.GetValues(typeof(InputControlType));
 
 	/// <summary>
@@ -92,6 +97,16 @@ public class GameInputController : MonoBehaviour
 			if (Input.GetKey(KEYBOARD[k]))
 			{
 				mPlayerKeys[0][k] = 1;
+			}
+		}
+
+		// Player one's touch controls, while the scene has them and they are enabled.
+		if (TouchManager.Instance != null && TouchManager.ControlsEnabled)
+		{
+			for (int i = 0; i < TOUCH_BUTTONS.Length; i++)
+			{
+				Press(mPlayerKeys[0], i < 3 ? KEY_A + i : KEY_START, TouchManager.Device, TOUCH_BUTTONS[i]);
+				Press(mPlayerKeys[0], KEY_UP + i, TouchManager.Device, DIRECTIONS[i]);
 			}
 		}
 	}

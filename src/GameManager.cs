@@ -5,8 +5,8 @@ using Zenject;
 using MyClasses;
 
 /// <summary>
-/// GameCore component that loads the config, opens every dialog and fills the common ones from
-/// its prefab fields.
+/// GameCore component that loads the config, checks the version, opens every dialog and fills
+/// the common ones from its prefab fields.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
@@ -139,6 +139,36 @@ public class GameManager : MonoBehaviour
 		{
 			GameConfigs.LoadConfig();
 		}
+		// LoadConfig clears the checked flag, so the version is checked again after each load.
+		if (PlayerPrefs.GetInt(GameConfigs.KEY_IS_CHECKED_NEW_VERSION, 0) == 0)
+		{
+			CheckNewVersion();
+		}
+	}
+
+	/// <summary>
+	/// Asks the game server for the published version: a newer one, or this one no longer
+	/// supported, raises the notice flag with its URL; unsupported also forces the update. An
+	/// error answer leaves the check to the next config load.
+	/// </summary>
+	private void CheckNewVersion()
+	{
+		CaldeZa.PhoenixSDK sdk = GetComponent<CaldeZa.PhoenixSDK>();
+		if (sdk == null)
+		{
+			return;
+		}
+		sdk.CheckVersion(GameConfigs.GameClientVersion, r => {
+			if (r.code != 0)
+			{
+				return;
+			}
+			bool force = !r.data.supported;
+			PlayerPrefs.SetInt(GameConfigs.KEY_IS_NEW_VERSION_AVAILABLE, force || r.data.version > GameConfigs.GameClientVersion ? 1 : 0);
+			PlayerPrefs.SetString(GameConfigs.KEY_URL_NEW_VERSION, r.data.downloadUrl);
+			PlayerPrefs.SetInt(BaseGameScene.KEY_IS_FORCE_UPDATE, force ? 1 : 0);
+			PlayerPrefs.SetInt(GameConfigs.KEY_IS_CHECKED_NEW_VERSION, 1);
+		});
 	}
 
 	/// <summary>

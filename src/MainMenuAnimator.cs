@@ -36,6 +36,9 @@ public class MainMenuAnimator : MonoBehaviour
 	}
 
 	public void PlayMusic() {
+		if (mainMenu != null) {
+			mainMenu.PlayMusic(backgroundMusic);
+		}
 	}
 
 	/// <summary>

@@ -193,6 +193,7 @@ public class PlayGameScene : BaseGameScene
 	}
 
 	public void Save(GameObject sender = null) {
+		SaveAndCloseWhenCompleted();
 	}
 
 	public void Options(GameObject sender = null) {

@@ -62,6 +62,11 @@ public class SlideShowController : MonoBehaviour
 			videoController.onMoviePlayEnd += onMoviePlayEnd;
 			videoController.PlayMovie();
 		}
+		foreach (SlideShowItem item in this.slideShowItems)
+		{
+			item.onDeepTouch += onDeepTouch;
+			item.onDeepTouchReleased += onDeepTouchReleased;
+		}
 	}
 	
 	void Destroy()
@@ -76,6 +81,8 @@ public class SlideShowController : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
+		updateDeepTouch(Time.deltaTime);
+
 		// The page timer runs only while enabled and while no movie is playing.
 		if (!this.isEnable || (this.videoController != null && this.videoController.IsPlaying))
 			return;
@@ -86,6 +93,7 @@ public class SlideShowController : MonoBehaviour
 		if (this.currentTime >= this.timePerPage + this.fadeTime)
 		{
 			this.currentTime = 0.0f;
+			StartCoroutine(ShowNextSlide());
 		}
 	}
 

@@ -16,7 +16,8 @@ public abstract class EngineTest : IDisposable
 		EngineHost.PersistentDataPath = DataPath;
 		EngineHost.Reset();
 		if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
-		Directory.CreateDirectory(DataPath);
+		// The slot folder that GameSave made on first use and keeps the path of, as the device keeps it.
+		Directory.CreateDirectory(Path.Combine(DataPath, "Save"));
 		// AdsManager.Init fills these once per process; each test's GameCore runs it again.
 		foreach (var f in typeof(Framework.Ads.Configuration).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
 			if (f.GetValue(null) is System.Collections.IDictionary d) d.Clear();

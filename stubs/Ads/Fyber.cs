@@ -1,4 +1,4 @@
-// Stand-in for the Fyber Unity SDK (rewarded video): requests answer on a later frame; a started ad plays to completion.
+// Stand-in for the Fyber Unity SDK (rewarded video): requests answer on a later frame (and fail offline); a started ad plays to completion.
 using System;
 using UnityEngine;
 
@@ -93,6 +93,8 @@ namespace FyberPlugin
 			{
 				if (Fyber.started == null || string.IsNullOrEmpty(Fyber.started.appId))
 					FyberCallback.Fail(new RequestError("Fyber SDK not started"));
+				else if (Application.internetReachability == NetworkReachability.NotReachable)
+					FyberCallback.Fail(new RequestError("No internet connection"));
 				else
 					FyberCallback.Available(new Ad(AdFormat.REWARDED_VIDEO));
 			});

@@ -45,7 +45,11 @@ namespace Facebook.Unity
 		static readonly List<Uri> shared = new List<Uri>();
 		static readonly List<Uri> invites = new List<Uri>();
 		// Host side: what the code uploaded (photo id and the form body), the links it shared and the app links it sent as invites.
-		static FB() { EngineHost.Resetting += () => { uploads.Clear(); shared.Clear(); invites.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
+		static FB() { EngineHost.Resetting += () => { uploads.Clear(); shared.Clear(); invites.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null; CancelLogin = false; LoginError = null; }; }
+
+		// Host side: the player cancels the login dialogs, or they fail with this error; the token stays as it was.
+		public static bool CancelLogin;
+		public static string LoginError;
 
 		public static IReadOnlyList<(string id, byte[] data)> Uploads { get { return uploads; } }
 		public static IReadOnlyList<Uri> SharedLinks { get { return shared; } }
@@ -69,6 +73,7 @@ namespace Facebook.Unity
 			List<string> asked = permissions.ToList();
 			EngineHost.Post(() =>
 			{
+				if (CancelLogin || LoginError != null) { if (callback != null) callback(new FBResult { Cancelled = CancelLogin, Error = LoginError }); return; }
 				AccessToken t = AccessToken.CurrentAccessToken;
 				List<string> granted = (t == null ? asked : t.Permissions.Union(asked)).Distinct().ToList();
 				AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId, Permissions = granted };

@@ -1,4 +1,4 @@
-// Stand-in for the game's backend SDK and its server: logins and expiring tokens, roles, payments, cloud save slots, news and price, kept in files under persistentDataPath/GameServer/.
+// Stand-in for the game's backend SDK and its server: logins and expiring tokens, roles, payments, cloud save slots, news, price and the published version, kept in files under persistentDataPath/GameServer/.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,6 +46,14 @@ namespace CaldeZa
 		public void SetPremiumPrice(string price, string currencyCode)
 		{
 			_Write("price", price + "\n" + currencyCode);
+		}
+
+		/// <summary>
+		/// The newest build, the oldest build still supported, and where to download the newest.
+		/// </summary>
+		public void PublishVersion(int latest, int minimum, string downloadUrl)
+		{
+			_Write("version", latest + "\n" + minimum + "\n" + downloadUrl);
 		}
 
 		// ---- requests ----
@@ -178,6 +186,22 @@ namespace CaldeZa
 				}
 				string[] f = price.Split('\n');
 				return _Result(0, new PremiumPrice { price = f[0], currencyCode = f[1] });
+			});
+		}
+
+		/// <summary>
+		/// The published version and whether clientVersion is still supported; 404 before any is
+		/// published. No sign-in needed.
+		/// </summary>
+		public void CheckVersion(int clientVersion, Action<ResultMessage<ForceUpdateResponse>> callback)
+		{
+			_Reply(callback, () => {
+				string version = _Read("version");
+				if (version == null) {
+					return _Result<ForceUpdateResponse>(404, null);
+				}
+				string[] f = version.Split('\n');
+				return _Result(0, new ForceUpdateResponse { version = int.Parse(f[0]), supported = clientVersion >= int.Parse(f[1]), downloadUrl = f[2] });
 			});
 		}
 

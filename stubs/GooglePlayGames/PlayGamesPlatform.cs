@@ -51,7 +51,9 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform : ISocialPlatform
 	{
 		static PlayGamesPlatform instance;
-		static PlayGamesPlatform() { EngineHost.Resetting += () => instance = null; }
+		static PlayGamesPlatform() { EngineHost.Resetting += () => { instance = null; CancelSignIn = false; }; }
+		// Host side: sign-ins are cancelled by the player or fail (Authenticate answers false).
+		public static bool CancelSignIn;
 		public static PlayGamesPlatform Instance { get { return instance ?? (instance = new PlayGamesPlatform()); } }
 		public static bool DebugLogEnabled { get; set; }
 
@@ -74,7 +76,7 @@ namespace GooglePlayGames
 
 		public void Authenticate(Action<bool> callback, bool silent)
 		{
-			EngineHost.Post(() => { user.authenticated = true; if (callback != null) callback(true); });
+			EngineHost.Post(() => { user.authenticated |= !CancelSignIn; if (callback != null) callback(!CancelSignIn); });
 		}
 
 		public void SignOut() { user.authenticated = false; }

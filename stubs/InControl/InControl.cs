@@ -92,11 +92,15 @@ namespace InControl
 		}
 	}
 
+	// Its touch controls (buttons, d-pad) drive one virtual device; the host touches them via Device.SetControl.
 	public class TouchManager : MonoBehaviour
 	{
 		public static TouchManager Instance { get; private set; }
 		public static bool ControlsEnabled { get; set; } = true;
+		public static InputDevice Device { get; private set; } = new InputDevice("Touch Device");
 		public bool enableControlsOnTouch;
+
+		static TouchManager() { EngineHost.Resetting += () => { ControlsEnabled = true; Device = new InputDevice("Touch Device"); }; }
 
 		void Awake() { Instance = this; }
 	}

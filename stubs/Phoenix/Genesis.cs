@@ -51,7 +51,8 @@ namespace Phoenix.Machine.Genesis
 
 		readonly IMachineLogger log;
 		readonly IVideoOutputHandler video;
-		readonly int[] frame = new int[WIDTH * HEIGHT];
+		// Room for the 240-line (PAL) mode; this 224-line mode fills the first rows.
+		readonly int[] frame = new int[WIDTH * 240];
 		readonly byte[] ram = new byte[0x10000];
 		readonly object sync = new object();
 		byte[] rom = new byte[0];

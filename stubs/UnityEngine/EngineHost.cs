@@ -128,6 +128,7 @@ namespace UnityEngine
 			Handheld.Movies.Clear();
 			Audio.AudioMixerSnapshot.Current = null;
 			Social.Active = new Social.Local();
+			Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Resetting?.Invoke();
 		}
 

@@ -114,6 +114,7 @@ namespace UnityEngine
 		public static int height { get; set; } = 720;
 		public static float dpi { get; set; } = 320;
 		public static int sleepTimeout { get; set; } = -2;
+		static Screen() { EngineHost.Resetting += () => { width = 1280; height = 720; dpi = 320; sleepTimeout = -2; }; }
 	}
 
 	public static class SleepTimeout { public const int NeverSleep = -1; }
@@ -122,6 +123,8 @@ namespace UnityEngine
 	{
 		// Set by the host.
 		public static string graphicsDeviceVersion { get; set; } = "OpenGL ES 3.2";
+
+		static SystemInfo() { EngineHost.Resetting += () => graphicsDeviceVersion = "OpenGL ES 3.2"; }
 	}
 
 	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -202,6 +205,7 @@ namespace UnityEngine
 		// Host side: when set (e.g. "http://127.0.0.1:8080"), every request goes there instead, same path and query.
 		public static string Redirect;
 		static readonly HttpClient http = new HttpClient();
+		static WWW() { EngineHost.Resetting += () => Redirect = null; }
 		volatile bool m_Done;
 
 		public bool isDone { get { return m_Done; } }
