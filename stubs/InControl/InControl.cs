@@ -59,16 +59,6 @@ namespace InControl
 
 		public InputControl GetControl(InputControlType controlType) { return Controls[(int)controlType]; }
 
-		// The first held control, preferring a new press; the None control when nothing is held.
-		public InputControl AnyButton
-		{
-			get
-			{
-				InputControl held = Controls.Find(c => c.IsPressed);
-				return Controls.Find(c => c.WasPressed) ?? held ?? Controls[0];
-			}
-		}
-
 		// Host side: press or release a control; a press makes this the active device.
 		public void SetControl(InputControlType type, bool pressed)
 		{

@@ -95,7 +95,6 @@ namespace UnityEngine
 		public static float time { get { return (float)m_Time; } }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get { return (float)m_Real; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 
@@ -117,26 +116,23 @@ namespace UnityEngine
 		}
 	}
 
-	// Keys from EngineHost.PressKey/ReleaseKey; "down" and "up" last for the next frame.
+	// Keys from EngineHost.PressKey/ReleaseKey; "down" lasts for the next frame.
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(),
-			nextDown = new HashSet<KeyCode>(), nextUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), nextDown = new HashSet<KeyCode>();
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
 		internal static void Press(KeyCode k) { if (held.Add(k)) nextDown.Add(k); }
-		internal static void Release(KeyCode k) { if (held.Remove(k)) nextUp.Add(k); }
+		internal static void Release(KeyCode k) { held.Remove(k); }
 
 		internal static void Advance()
 		{
 			down.Clear(); down.UnionWith(nextDown); nextDown.Clear();
-			up.Clear(); up.UnionWith(nextUp); nextUp.Clear();
 		}
 
-		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); nextDown.Clear(); nextUp.Clear(); }
+		internal static void Reset() { held.Clear(); down.Clear(); nextDown.Clear(); }
 	}
 
 	public enum KeyCode

@@ -191,7 +191,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Transform parent { get { return m_Parent; } set { SetParent(value); } }
 		public int childCount { get { return m_Ch.Count; } }
-		public Transform GetChild(int index) { return m_Ch[index]; }
 
 		// A child by name, or by path "a/b".
 		public Transform Find(string n)
