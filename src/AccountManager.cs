@@ -64,11 +64,6 @@ public class AccountManager : MonoBehaviour
 	void Awake()
 	{
 		mInstance = this;
-		// Fallbacks for when injection has not filled the fields; all live on GameCore.
-		if (mPhoenixSDK == null) mPhoenixSDK = GetComponent<PhoenixSDK>();
-		if (mNetworkManager == null) mNetworkManager = GetComponent<NetworkManager>();
-		if (mSaveManager == null) mSaveManager = GetComponent<SaveManager>();
-		if (mGameManager == null) mGameManager = GetComponent<GameManager>();
 	}
 
 	//------------------------------------------

@@ -34,26 +34,12 @@ public class BaseGameDialog : MonoBehaviour
 
 	protected GameManager GameManager
 	{
-		get
-		{
-			if (gameManager == null)
-			{
-				gameManager = FindObjectOfType<GameManager>();
-			}
-			return gameManager;
-		}
+		get { return gameManager; }
 	}
 
 	protected AudioController AudioController
 	{
-		get
-		{
-			if (mAudioController == null && GameManager != null)
-			{
-				mAudioController = GameManager.GetComponent<AudioController>();
-			}
-			return mAudioController;
-		}
+		get { return mAudioController; }
 	}
 
 	/// <summary>

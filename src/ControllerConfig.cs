@@ -160,10 +160,9 @@ public class ControllerConfig
 			List<object> listControllerRawData = (List<object>)data["ListController"];
 			
 			int count = listControllerRawData.Count;
-			// With two or more saved entries, one is dropped: the last one named "non-device", or
-			// entry 0 when none has that name, since the index starts at 0. A single entry is
-			// always kept.
-			int indexNonDevice = 0;
+			// With two or more saved entries, the last one named "non-device", if any, is dropped.
+			// A single entry is always kept.
+			int indexNonDevice = -1;
 			mListController.Clear();
 			for (int i = 0; i < count; i++) {
 				mListController.Add(new GameController((Dictionary<string, object>)listControllerRawData[i]));
@@ -172,7 +171,7 @@ public class ControllerConfig
 				}
 			}
 			
-			if (count >= 2) {
+			if (count >= 2 && indexNonDevice >= 0) {
 				mListController.RemoveAt(indexNonDevice);
 			}
 		}

@@ -41,10 +41,6 @@ public class DialogLoadingAd : BaseGameDialog
 		}
 		int count;
 		int.TryParse(Read(json, "count"), out count);
-		if (mAdsManager == null)
-		{
-			mAdsManager = FindObjectOfType<AdsManager>();
-		}
 		StartCoroutine(WaitForAd(Read(json, "rewardedvideofyber") == "true", Math.Max(1, count)));
 	}
 
@@ -73,16 +69,13 @@ public class DialogLoadingAd : BaseGameDialog
 		yield return null;
 		for (int i = 0; i < count && !IsReady(rewardedVideo); i++)
 		{
-			if (mAdsManager != null)
+			if (rewardedVideo)
 			{
-				if (rewardedVideo)
-				{
-					mAdsManager.LoadRewardedVideoFyber();
-				}
-				else
-				{
-					mAdsManager.LoadInterstitial();
-				}
+				mAdsManager.LoadRewardedVideoFyber();
+			}
+			else
+			{
+				mAdsManager.LoadInterstitial();
 			}
 			float end = Time.time + ATTEMPT_SECONDS;
 			while (!IsReady(rewardedVideo) && Time.time < end)
@@ -103,10 +96,6 @@ public class DialogLoadingAd : BaseGameDialog
 
 	private bool IsReady(bool rewardedVideo)
 	{
-		if (mAdsManager == null)
-		{
-			return false;
-		}
 		return rewardedVideo ? mAdsManager.IsFyberRewardVideoLoaded() : mAdsManager.IsInterstitialLoaded();
 	}
 

@@ -13,7 +13,6 @@ public class DialogSettings : BaseGameDialog
 {
 	public Text txtTitle;
 	public Toggle musicToggle;
-	public BaseGameDialog prefabControls;
 	public Action<GameObject> onBtnFBInvitedClicked;
 
 	private BaseGameScene mScene;
@@ -88,11 +87,6 @@ public class DialogSettings : BaseGameDialog
 		{
 			onBtnFBInvitedClicked(gameObject);
 		}
-	}
-
-	public void OnControlsClicked()
-	{
-		OnOpenDialogClicked(prefabControls);
 	}
 
 	/// <summary>

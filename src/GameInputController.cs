@@ -39,7 +39,8 @@ public class GameInputController : MonoBehaviour
 	static readonly Array CONTROL_TYPES = Enum.GetValues(typeof(InputControlType));
 
 	/// <summary>
-	/// False (pause dialog open) releases every key and stops reading.
+	/// False (pause dialog open) releases every key and stops reading; a game turning the
+	/// controller on sets it again.
 	/// </summary>
 	public bool isEnableUpdate = true;
 
@@ -60,6 +61,11 @@ public class GameInputController : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
+	}
+
+	void OnEnable()
+	{
+		isEnableUpdate = true;
 	}
 
 	void OnDisable()

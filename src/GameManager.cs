@@ -29,7 +29,7 @@ public class GameManager : MonoBehaviour
 		}
 
 		/// <summary>
-		/// Instantiates the prefab under the scene's canvas (else the root "Canvas"), injected,
+		/// Instantiates the prefab under the scene's canvas, injected,
 		/// pushes it on the scene's stack, then runs OnOpen and OnLoaded with data.
 		/// </summary>
 		public BaseGameDialog OpenDialog(BaseGameDialog prefab, string data = null)
@@ -38,33 +38,12 @@ public class GameManager : MonoBehaviour
 			{
 				return null;
 			}
-			ISceneController controller = mManager.SceneController;
+			ISceneController controller = mManager.mSceneController;
 			BaseGameScene scene = controller != null ? controller.CurrentGameScene : null;
 			Canvas canvas = scene != null ? scene.GetComponent<Canvas>() : null;
-			if (canvas == null)
-			{
-				GameObject root = GameObject.FindGameObjectWithTag("Canvas");
-				if (root == null)
-				{
-					root = GameObject.Find("Canvas");
-				}
-				if (root != null)
-				{
-					canvas = root.GetComponent<Canvas>();
-				}
-			}
 			Transform parent = canvas != null ? canvas.transform : (scene != null ? scene.transform : null);
 
-			GameObject obj;
-			if (mManager.mContainer != null)
-			{
-				obj = mManager.mContainer.InstantiatePrefab(prefab.gameObject, parent);
-			}
-			else
-			{
-				obj = parent == null ? Instantiate(prefab.gameObject) : Instantiate(prefab.gameObject, parent);
-				obj.SetActive(true);
-			}
+			GameObject obj = mManager.mContainer.InstantiatePrefab(prefab.gameObject, parent);
 			BaseGameDialog dialog = obj.GetComponent<BaseGameDialog>();
 			dialog.Setup(mManager, controller, mManager.GetComponent<AudioController>(), canvas, scene);
 			if (scene != null)
@@ -119,18 +98,6 @@ public class GameManager : MonoBehaviour
 	public bool SOUND_ENABLE
 	{
 		get { return PlayerPrefs.GetFloat(AudioController.MUS_KEY, 1) > 0f; }
-	}
-
-	private ISceneController SceneController
-	{
-		get
-		{
-			if (mSceneController == null)
-			{
-				mSceneController = GetComponent<SceneController>();
-			}
-			return mSceneController;
-		}
 	}
 
 	void Awake()

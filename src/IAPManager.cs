@@ -235,15 +235,14 @@ public class IAPManager : MonoBehaviour
 	
 	/// <summary>
 	/// Polls every 0.5 s until billing is supported. If that event never comes, this keeps polling
-	/// for the component's lifetime. Only the this-game SKU is queried, so details for the
-	/// all-games item are not fetched.
+	/// for the component's lifetime.
 	/// </summary>
 	IEnumerator getProductList(){
 		while(!_isInitialized) {
 			yield return new WaitForSeconds (0.5f);
 		}
 		
-		OpenIAB.queryInventory(new string[]{SKU_REMOVE_ADS_THIS_GAME});
+		OpenIAB.queryInventory(new string[]{SKU_REMOVE_ADS_THIS_GAME, SKU_REMOVE_ADS_ALL_GAMES});
 	}
 	
 	

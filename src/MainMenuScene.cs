@@ -814,6 +814,7 @@ public class MainMenuScene : BaseGameScene
         {
             yield return new WaitForSeconds(0.2f);
         }
+        LoadAllAds();
         // The first launch is handled once. Prices are loaded if online, and the offer dialog
         // opens after a one-second pause. The flag is then cleared, and push, social and ad
         // permissions are all switched on.

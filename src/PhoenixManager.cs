@@ -359,6 +359,7 @@ public class PhoenixManager : MonoBehaviour
 			// the length of the staging buffer passed to LoadRawTextureData.
 			curTexture = new Texture2D( textureWidth, textureHeight, TextureFormat.RGBA32, false);
 			this.mainTexture.texture = curTexture;
+			SetPixelBoostMode(PlayerPrefs.GetInt("key_pixel_boost", 1) == 1);
 		}
 
 		videoHandler.UpdateTexture (curTexture);

@@ -15,15 +15,8 @@ public static class TouchMapping
 
 	const string KEY_PREFIX = "key_touch_map_";
 
-	/// <summary>
-	/// A ratio that is not finite (e.g. from an empty canvas) is not stored.
-	/// </summary>
 	public static void SaveTouchMap(TOUCH_MAP item, Vector2 ratio)
 	{
-		if (!float.IsFinite(ratio.x) || !float.IsFinite(ratio.y))
-		{
-			return;
-		}
 		PlayerPrefs.SetFloat(KEY_PREFIX + item + "_x", ratio.x);
 		PlayerPrefs.SetFloat(KEY_PREFIX + item + "_y", ratio.y);
 	}

@@ -25,8 +25,7 @@ public class WebviewManager : MonoBehaviour
 	public string CurrentUrl { get; private set; }
 
 	/// <summary>
-	/// Closes any page already showing first. Offline, openSysBrowserIfConnectionFail hands the
-	/// URL to the system browser instead and the view closes at once.
+	/// Closes any page already showing first.
 	/// </summary>
 	public void Show(string url, RectTransform rectTransform, bool isRichContent = false, bool openSysBrowserIfConnectionFail = false,
 		bool thirdFlag = false, Action onCloseCallBack = null, Camera camera = null)
@@ -35,12 +34,6 @@ public class WebviewManager : MonoBehaviour
 		CurrentUrl = url;
 		IsShowing = true;
 		mOnCloseCallBack = onCloseCallBack;
-		if (openSysBrowserIfConnectionFail && !NetworkManager.Instance.IsConnect)
-		{
-			Application.OpenURL(url);
-			Hide();
-			return;
-		}
 		StartCoroutine(PageLoaded(url));
 	}
 

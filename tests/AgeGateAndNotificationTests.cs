@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J4-J8: the birth-date gate, the age keypad, the notification permission popup, the comeback
+// The birth-date gate, the age keypad, the notification permission popup, the comeback
 // reminders and the push topics.
 public class AgeGateAndNotificationTests : EngineTest
 {
@@ -33,13 +33,6 @@ public class AgeGateAndNotificationTests : EngineTest
 		return made;
 	}
 
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform);
-		return g.AddComponent<T>();
-	}
-
 	static void GateScene()
 	{
 		Gate = Scene(menu =>
@@ -47,9 +40,9 @@ public class AgeGateAndNotificationTests : EngineTest
 			AgeGate gate = new GameObject("AgeGate").AddComponent<AgeGate>();
 			gate.mainMenu = menu;
 			gate.mainAgeGateAnimator = gate.gameObject.AddComponent<Animator>();
-			gate.lbDay = Child<InputField>(gate.gameObject, "lbDay");
-			gate.lbMonth = Child<InputField>(gate.gameObject, "lbMonth");
-			gate.lbYear = Child<InputField>(gate.gameObject, "lbYear");
+			gate.lbDay = Child(gate.gameObject, "lbDay").AddComponent<InputField>();
+			gate.lbMonth = Child(gate.gameObject, "lbMonth").AddComponent<InputField>();
+			gate.lbYear = Child(gate.gameObject, "lbYear").AddComponent<InputField>();
 			return gate;
 		});
 	}
@@ -62,7 +55,7 @@ public class AgeGateAndNotificationTests : EngineTest
 		Gate.OnBtnAgeEnterClicked();
 	}
 
-	// J4
+	// The birth-date gate.
 	[Fact]
 	public void BirthDateGatePassesOnceThenIsSkipped()
 	{
@@ -103,32 +96,26 @@ public class AgeGateAndNotificationTests : EngineTest
 		Assert.True(AgeGate.IsAgeAvaliable);
 	}
 
-	// The main menu as its scene holds it: the MainMenuScene with its UI children and the age
-	// keypad prefab (with the children AgeGateGG looks up).
-	static MainMenuScene OpenMenu()
+	// GameCore and the main menu, without the splash.
+	static void OpenMenu()
 	{
-		GameObject core = Scenes.BuildGameCore();
-		MainMenuScene prefab = Scenes.Dialog<MainMenuScene>();
-		foreach (string c in new[] { "NewsWebview", "IconLoading" })
-			Child<Image>(prefab.webviewNews, c);
-		GameObject keypad = (prefab.prefabAgeGate = Scenes.Dialog<AgeGateGG>()).gameObject;
-		Child<Image>(keypad, "AgeGatePanel");
-		Child<Button>(keypad, "btnClose");
-		Child<Toggle>(keypad, "maleToggle");
-		Child<Toggle>(keypad, "femaleToggle");
-		foreach (string b in new[] { "btnx", "btnEnter" })
-			Child<Button>(keypad, b).gameObject.AddComponent<Image>();
-		MainMenuScene menu = null;
-		EngineHost.RegisterScene("MainMenu", () => { Scenes.BuildContext(core); menu = Object.Instantiate(prefab); });
+		MenuScene(Scenes.BuildGameCore());
 		SceneManager.LoadScene("MainMenu");
 		EngineHost.Frame();
-		return menu;
 	}
 
+	// The age keypad prefab (with the children AgeGateGG looks up), opened over the main menu.
 	static AgeGateGG OpenKeypad()
 	{
-		MainMenuScene menu = OpenMenu();
-		AgeGateGG dialog = (AgeGateGG)Object.FindObjectOfType<GameManager>().DIALOG_OPENER.OpenDialog(menu.prefabAgeGate);
+		OpenMenu();
+		GameObject keypad = Scenes.Dialog<AgeGateGG>().gameObject;
+		Child(keypad, "AgeGatePanel").AddComponent<Image>();
+		Child(keypad, "btnClose").AddComponent<Button>();
+		Child(keypad, "maleToggle").AddComponent<Toggle>();
+		Child(keypad, "femaleToggle").AddComponent<Toggle>();
+		foreach (string b in new[] { "btnx", "btnEnter" })
+			Child(keypad, b).AddComponent<Button>().gameObject.AddComponent<Image>();
+		AgeGateGG dialog = (AgeGateGG)Find<GameManager>().DIALOG_OPENER.OpenDialog(keypad.GetComponent<AgeGateGG>());
 		EngineHost.Frame();
 		return dialog;
 	}
@@ -150,7 +137,7 @@ public class AgeGateAndNotificationTests : EngineTest
 		return g[0];
 	}
 
-	// J5
+	// The age keypad.
 	[Fact]
 	public void AllowedAgeCompletesTheKeypadGate()
 	{
@@ -234,7 +221,8 @@ public class AgeGateAndNotificationTests : EngineTest
 		}
 	}
 
-	// J6: the native popup answers by SendMessage to the object and method it was given.
+	// The notification permission popup: the native popup answers by SendMessage to the object and
+	// method it was given.
 	[Theory]
 	[InlineData("1", true)]
 	[InlineData("0", false)]
@@ -267,7 +255,7 @@ public class AgeGateAndNotificationTests : EngineTest
 		Assert.Equal(allowed, NofiticationPermission.AllowNotification);
 	}
 
-	// J7: GameCore's PushNotificationManager on focus loss and quit.
+	// Comeback reminders: GameCore's PushNotificationManager on focus loss and quit.
 	[Fact]
 	public void LeavingSchedulesSevenRemindersWhenAllowed()
 	{
@@ -282,8 +270,8 @@ public class AgeGateAndNotificationTests : EngineTest
 		for (int i = 0; i < 7; i++)
 		{
 			NotificationParams n = NotificationManager.Scheduled[i];
-			Assert.Equal(MyLocalizationManager.LoadKey(Application.productName), n.Title);
-			Assert.Equal(MyLocalizationManager.LoadKey("_LOCAL_NOTIFICATION_" + (i + 1)), n.Message);
+			Assert.Equal(Key(Application.productName), n.Title);
+			Assert.Equal(Key("_LOCAL_NOTIFICATION_" + (i + 1)), n.Message);
 			DateTime at = now + n.Delay;
 			DateTime due = i == 0 ? now.AddHours(1) : now.AddDays(days[i]).Date.AddHours(17.25);
 			Assert.InRange((at - due).TotalSeconds, -5, 5);
@@ -296,7 +284,8 @@ public class AgeGateAndNotificationTests : EngineTest
 		Assert.Empty(NotificationManager.Scheduled);
 	}
 
-	// J8: after the age gate, the menu subscribes the app-version and payer topics 3 s after its start.
+	// Push topics: after the age gate, the menu subscribes the app-version and payer topics 3 s
+	// after its start.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -308,7 +297,7 @@ public class AgeGateAndNotificationTests : EngineTest
 		EngineHost.RunFor(2.9f);
 		Assert.Empty(FirebaseNotifications.Topics);
 		EngineHost.RunFor(0.2f);
-		Assert.Equal(allowed ? new[] { "App_Version_Android_", "Non_Payers" } : new string[0], FirebaseNotifications.Topics.OrderBy(t => t));
+		Assert.Equal(allowed ? new[] { "App_Version_Android_1.0.0", "Non_Payers" } : new string[0], FirebaseNotifications.Topics.OrderBy(t => t));
 	}
 
 	[Fact]
@@ -319,13 +308,14 @@ public class AgeGateAndNotificationTests : EngineTest
 		FirebaseSubscribeTopic.SubscribeAge(12);
 		FirebaseSubscribeTopic.SubscribeAppVersion();
 		FirebaseSubscribeTopic.SubscribeUserPays();
-		Assert.Equal(new[] { "App_Version_Android_", "Non_Payers", "Under_13" }, FirebaseNotifications.Topics.OrderBy(t => t));
+		Assert.Equal(new[] { "App_Version_Android_1.0.0", "Non_Payers", "Under_13" }, FirebaseNotifications.Topics.OrderBy(t => t));
 		FirebaseSubscribeTopic.SubscribeAge(13);
 		PlayerPrefs.SetInt("key_user_role", 1);
 		FirebaseSubscribeTopic.SubscribeUserPays();
+		string shipped = File.ReadAllText(file);
 		File.WriteAllText(file, "version=2.0.1\nbuild=7");
 		try { FirebaseSubscribeTopic.SubscribeAppVersion(); }
-		finally { File.Delete(file); }
+		finally { File.WriteAllText(file, shipped); }
 		Assert.Equal(new[] { "App_Version_Android_2.0.1", "Equal_Or_Greater_Than_13", "Payers" }, FirebaseNotifications.Topics.OrderBy(t => t));
 
 		NofiticationPermission.AllowNotification = false;

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J2: GameConfigs.LoadConfig on the shipped Configs/Config and on broken variants of it.
+// GameConfigs.LoadConfig on the shipped Configs/Config and on broken variants of it.
 public class GameConfigsTests : EngineTest
 {
 	static readonly string ConfigFile = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Configs", "Config.json");

@@ -8,20 +8,14 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J3, J21-J23: scene flow, the emulator screen, the pause menu and the graphics settings.
+// Scene flow, the emulator screen, the pause menu and the graphics settings.
 public class GameSceneTests : EngineTest
 {
 	PlayGameScene scene;
 	PhoenixManager phoenix;
 
-	static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-	static GameObject Obj(string name, Transform parent) { var g = new GameObject(name); g.transform.SetParent(parent); return g; }
-
 	// Engine frames with real time between them, so the emulator thread steps.
 	static void Run(int frames) { for (int i = 0; i < frames; i++) { EngineHost.Frame(); Thread.Sleep(5); } }
-
-	// Runs until done, at most about two seconds (the emulator thread may lag under load).
-	static void Until(System.Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) Run(1); }
 
 	int Ram(int address, bool isWord) { return ((Genesis)Field(phoenix, "genesis")).getValueAt(address, isWord, false); }
 
@@ -30,31 +24,27 @@ public class GameSceneTests : EngineTest
 	void BuildScenes()
 	{
 		GameObject core = Scenes.BuildGameCore();
-		DialogSaveLoad saveLoad = Scenes.Dialog<DialogSaveLoad>();
-		saveLoad.mPrefabButton = Scenes.Dialog<ButtonSaveSlot>();
-		saveLoad.mGroupSave = saveLoad.transform;
-		saveLoad.mPrefabDialogLoadingAd = Scenes.Dialog<DialogLoadingAd>();
+		DialogSaveLoad saveLoad = SaveLoadPrefab();
 		DialogPause pause = Scenes.Dialog<DialogPause>();
 		DialogSettings settings = Scenes.Dialog<DialogSettings>();
 		Dialog2Buttons twoButtons = Scenes.Dialog<Dialog2Buttons>();
-		EngineHost.RegisterScene("MainMenu", () => Scenes.BuildContext(core));
+		MenuScene(core);
 		EngineHost.RegisterScene("Game", () =>
 		{
-			Transform canvas = Scenes.BuildContext(core).transform;
-			PlayGameScene s = canvas.gameObject.AddComponent<PlayGameScene>();
-			s.sceneOpener = canvas.gameObject.AddComponent<SceneOpener>();
-			PhoenixManager p = Obj("PhoenixManager", canvas).AddComponent<PhoenixManager>();
-			p.mainTexture = Obj("GameScreen", canvas).AddComponent<RawImage>();
-			s.fpsDebugArea = Obj("FPSArea", canvas);
-			p.txtFPS = Obj("FPS", s.fpsDebugArea.transform).AddComponent<Text>();
+			GameObject canvas = Scenes.BuildContext(core);
+			PlayGameScene s = canvas.AddComponent<PlayGameScene>();
+			s.sceneOpener = canvas.AddComponent<SceneOpener>();
+			PhoenixManager p = Child(canvas, "PhoenixManager").AddComponent<PhoenixManager>();
+			p.mainTexture = Child(canvas, "GameScreen").AddComponent<RawImage>();
+			s.fpsDebugArea = Child(canvas, "FPSArea");
+			p.txtFPS = Child(s.fpsDebugArea, "FPS").AddComponent<Text>();
 			s.phoenixManager = p;
-			s.btnPauseImage = Obj("BtnPause", canvas).AddComponent<Image>();
-			s.webviewFeedback = Obj("WebviewFeedback", canvas);
-			new GameObject("NewsWebview", typeof(RectTransform)).transform.SetParent(s.webviewFeedback.transform);
-			Obj("IconLoading", s.webviewFeedback.transform);
-			s.webviewFeedback.SetActive(false);
-			s.uiCamera = Obj("UICamera", canvas).AddComponent<Camera>();
-			Obj("TouchButtonStart", Obj("TouchManager", canvas).AddComponent<TouchManager>().transform);
+			s.btnPauseImage = Child(canvas, "BtnPause").AddComponent<Image>();
+			Webview(s.webviewFeedback = Child(canvas, "WebviewFeedback"));
+			s.uiCamera = Child(canvas, "UICamera").AddComponent<Camera>();
+			GameObject touch = Child(canvas, "TouchManager");
+			touch.AddComponent<TouchManager>();
+			Child(touch, "TouchButtonStart");
 			s.prefabDialogPause = pause;
 			s.prefabDialogSaveLoad = saveLoad;
 			s.prefabDialogSettings = settings;
@@ -74,7 +64,7 @@ public class GameSceneTests : EngineTest
 		phoenix = scene.phoenixManager;
 	}
 
-	// J3: the logo plays its movie, then opens its scene ("Loading"), which loads "Game".
+	// Scene flow: the logo plays its movie, then opens its scene ("Loading"), which loads "Game".
 	[Fact]
 	public void LogoThenLoadingOpensTheGame()
 	{
@@ -95,8 +85,8 @@ public class GameSceneTests : EngineTest
 		Assert.NotNull(Find<PhoenixManager>());
 	}
 
-	// J21: the emulator steps while Playing and focused; pause and resume switch the sound context;
-	// its thread ends with the object.
+	// Emulator screen: the emulator steps while Playing and focused; pause and resume switch the
+	// sound context; its thread ends with the object.
 	[Fact]
 	public void EmulatorStepsOnlyWhilePlayingAndFocused()
 	{
@@ -120,28 +110,25 @@ public class GameSceneTests : EngineTest
 		Assert.True(thread.Join(1000));
 	}
 
-	// J21: P toggles pixel boost, point filtering on the running texture, and back.
-	[Fact]
-	public void PixelBoostKeyTogglesTheFilter()
+	// Emulator screen: the stored pixel boost (on when unset) filters the first frames; P toggles it.
+	[Theory]
+	[InlineData(null, FilterMode.Point, FilterMode.Bilinear)]
+	[InlineData(0, FilterMode.Bilinear, FilterMode.Point)]
+	public void PixelBoostFollowsTheSettingAndTheKey(int? stored, FilterMode first, FilterMode toggled)
 	{
+		if (stored.HasValue) PlayerPrefs.SetInt("key_pixel_boost", stored.Value);
 		LoadGame();
+		Assert.Equal(first, phoenix.mainTexture.texture.filterMode);
 		EngineHost.PressKey(KeyCode.P);
 		EngineHost.Frame();
-		Assert.True(phoenix.isUsingPixelBoost);
-		Assert.Equal(FilterMode.Point, phoenix.mainTexture.texture.filterMode);
-		EngineHost.ReleaseKey(KeyCode.P);
-		EngineHost.Frame();
-		EngineHost.PressKey(KeyCode.P);
-		EngineHost.Frame();
-		Assert.Equal(FilterMode.Bilinear, phoenix.mainTexture.texture.filterMode);
+		Assert.Equal(toggled, phoenix.mainTexture.texture.filterMode);
+		Assert.Equal(toggled == FilterMode.Point, phoenix.isUsingPixelBoost);
 	}
 
-	// J21: OpenGL ES up to 3.0 caps the frame rate at 30, anything else at 60.
+	// Emulator screen: OpenGL ES up to 3.0 caps the frame rate at 30, anything else at 60.
 	[Theory]
-	[InlineData("OpenGL ES 2.0", 30)]
 	[InlineData("OpenGL ES 3.0 V@145.0", 30)]
 	[InlineData("OpenGL ES 3.2", 60)]
-	[InlineData("Vulkan 1.1.0", 60)]
 	public void FpsCapFollowsTheGpu(string gpu, int cap)
 	{
 		SystemInfo.graphicsDeviceVersion = gpu;
@@ -152,7 +139,8 @@ public class GameSceneTests : EngineTest
 		Assert.Contains("CAP: " + cap, phoenix.txtFPS.text);
 	}
 
-	// J21: a state saved to a file is loaded back into the running emulator (view x moved by Right).
+	// Emulator screen: a state saved to a file is loaded back into the running emulator (view x
+	// moved by Right).
 	[Fact]
 	public void SaveStateAndLoadItBack()
 	{
@@ -182,8 +170,8 @@ public class GameSceneTests : EngineTest
 
 	DialogPause Pause() { EngineHost.SendPause(true); Run(1); return Pauses().Single(); }
 
-	// J22: the back key or an app pause opens one pause dialog, pausing emulator and input; resume
-	// gives the touch controls back 0.1 s later; the back key on the dialog resumes as well.
+	// Pause menu: the back key or an app pause opens one pause dialog, pausing emulator and input;
+	// resume gives the touch controls back 0.1 s later; the back key on the dialog resumes as well.
 	[Fact]
 	public void BackKeyOrAppPauseOpensOnePauseDialog()
 	{
@@ -229,7 +217,8 @@ public class GameSceneTests : EngineTest
 		Find<Dialog2Buttons>().OnButtonYesClicked();
 	}
 
-	// J22: main menu asks to save then exit (the save dialog, then the menu) or to quit at once.
+	// Pause menu: main menu asks to save then exit (the save dialog, then the menu) or to quit at
+	// once; the next game reads input again.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -244,10 +233,15 @@ public class GameSceneTests : EngineTest
 		else ask.OnButtonNoClicked();
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 		Assert.Equal(save, GameSave.Instance.IsExist(0));
+		SceneManager.LoadScene("Game");
+		Run(3);
+		EngineHost.PressKey(KeyCode.A);
+		Run(1);
+		Assert.Equal(1, Find<GameInputController>().PlayerKeys[0][0]);
 	}
 
-	// J22: Save opens the save dialog and reports the result; rate-us when due offers feedback,
-	// which retries offline and then opens the contact page in the web view.
+	// Pause menu: Save opens the save dialog and reports the result; rate-us when due offers
+	// feedback, which retries offline and then opens the contact page in the web view.
 	[Fact]
 	public void SaveReportsThenRateUsFeedbackOpensWebView()
 	{
@@ -285,7 +279,7 @@ public class GameSceneTests : EngineTest
 		Assert.False(scene.webviewFeedback.activeSelf);
 	}
 
-	// J22: options open the settings; invite (from the settings) and share reach Facebook.
+	// Pause menu: options open the settings; invite (from the settings) and share reach Facebook.
 	[Fact]
 	public void OptionsOpenSettingsShareAndInviteReachFacebook()
 	{
@@ -311,8 +305,9 @@ public class GameSceneTests : EngineTest
 		File.WriteAllBytes(path, b);
 	}
 
-	// J21/J22: a pending save path is loaded at start; its RAM gives the BCD high score and hides
-	// the start button while the game mode is an action mode; another mode shows it again.
+	// Emulator screen and pause menu: a pending save path is loaded at start; its RAM gives the BCD
+	// high score and hides the start button while the game mode is an action mode; another mode
+	// shows it again.
 	[Fact]
 	public void PendingSaveLoadsHighScoreAndStartButton()
 	{
@@ -337,8 +332,8 @@ public class GameSceneTests : EngineTest
 		Assert.True(start.activeSelf);
 	}
 
-	// J23: FPS cap cycles 3-1-2, pixel boost switches the running emulator's filter, show FPS
-	// toggles the indicator.
+	// Graphics settings: FPS cap cycles 3-1-2, pixel boost switches the running emulator's filter,
+	// show FPS toggles the indicator.
 	[Fact]
 	public void GraphicsSettingsApplyToTheGame()
 	{

@@ -1,72 +1,20 @@
-using System.Linq;
-using System.Reflection;
 using MyClasses;
 using OnePF;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
 public class MainMenuTests : EngineTest
 {
-	// The MainMenu scene as the editor holds it: MainMenuScene on the tagged Canvas, its UI fields on
-	// children named after them, the web views with their "NewsWebview" and "IconLoading" children,
-	// the animator holding the menu music, and the dialog prefabs.
-	internal static MainMenuScene Open(bool firstLaunch = false, int age = 20)
+	// A returning adult player by default: GameCore, the splash, then the main menu.
+	static MainMenuScene Open(bool firstLaunch = false, int age = 20)
 	{
 		if (!firstLaunch) AgeGateGG.FirstTimeLauchGame = false;
 		AgeGatePolicy.UserAge = age;
 		GameObject core = Scenes.BuildGameCore();
 		Scenes.Register(core);
-		EngineHost.RegisterScene("Loading", () => Scenes.BuildContext(core));
-		EngineHost.RegisterScene("MainMenu", () =>
-		{
-			GameObject canvas = Scenes.BuildContext(core);
-			MainMenuScene menu = canvas.AddComponent<MainMenuScene>();
-			Wire(menu, canvas);
-			Webview(menu.webviewNews);
-			Webview(Child(canvas, "WebviewDorbetor"));
-			menu.sceneOpener = canvas.AddComponent<SceneOpener>();
-			MainMenuAnimator animator = Child(canvas, "MainMenu").AddComponent<MainMenuAnimator>();
-			animator.mainMenu = menu;
-			animator.backgroundMusic = AudioClip.Create("menu", 44100 * 120, 2, 44100, false);
-			animator.flySfx = AudioClip.Create("fly", 44100, 1, 44100, false);
-			SlideShowController show = animator.slideShow = Child(canvas, "SlideShow").AddComponent<SlideShowController>();
-			Wire(show, show.gameObject);
-			show.mainMenu_fadeInAnimator = animator.gameObject.AddComponent<Animator>();
-			show.allSprites = new[] { Sprite.Create(null, default, default), Sprite.Create(null, default, default), Sprite.Create(null, default, default) };
-			show.foregroundImage.sprite = show.allSprites[0];
-			show.slideShowItems = new[] { Child(show.gameObject, "Item").AddComponent<SlideShowItem>() };
-			VideoController video = show.videoController = Child(canvas, "Movie").AddComponent<VideoController>();
-			Wire(video, video.gameObject);
-			video.mediaPlayer = video.gameObject.AddComponent<MediaPlayerCtrl>();
-			video.movieName = "menu.mp4";
-			video.scene = menu;
-			DialogSettings settings = Scenes.Dialog<DialogSettings>();
-			foreach (string row in System.Enum.GetNames(typeof(EnumCollection.SettingsType)))
-				Child(settings.gameObject, row);
-			FacebookSignIn fb = Scenes.Dialog<FacebookSignIn>();
-			fb.transform.SetParent(MyUtilities.FindObject(settings.gameObject, "Facebook").transform);
-			menu.prefabSetting = settings;
-			menu.prefabEmail = Scenes.Dialog<DialogSendMessage>();
-			DialogControls controls = Scenes.Dialog<DialogControls>();
-			Child(controls.gameObject, "LockDPad").AddComponent<Toggle>();
-			Child(controls.gameObject, "Message_2").AddComponent<Text>();
-			menu.prefabDialogControl = settings.prefabControls = controls;
-			DialogSaveLoad saveLoad = Scenes.Dialog<DialogSaveLoad>();
-			saveLoad.mPrefabButton = Scenes.Dialog<ButtonSaveSlot>();
-			saveLoad.mGroupSave = Child(saveLoad.gameObject, "Slots").transform;
-			menu.prefabSaveLoad = saveLoad;
-			menu.prefabLoadingAd = saveLoad.mPrefabDialogLoadingAd = Scenes.Dialog<DialogLoadingAd>();
-			DialogStartGame start = Scenes.Dialog<DialogStartGame>();
-			start.prefabDialogSaveLoad = saveLoad;
-			start.prefabLoadingAd = menu.prefabLoadingAd;
-			menu.prefabStartGame = start;
-			menu.prefabRemoveAds = Scenes.Dialog<DialogRemoveAds>();
-			menu.prefabDorbetorForever = Scenes.Dialog<DialogDorbetorForever>();
-			menu.prefabSubscribeNews = Scenes.Dialog<DialogSubscribeNews>();
-		});
+		MenuScene(core);
 		SceneManager.LoadScene("Splash");
 		EngineHost.RunFor(1);
 		SceneManager.LoadScene("MainMenu");
@@ -74,45 +22,10 @@ public class MainMenuTests : EngineTest
 		return Object.FindObjectOfType<MainMenuScene>();
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform);
-		return child;
-	}
-
-	static void Wire(MonoBehaviour m, GameObject root)
-	{
-		foreach (FieldInfo f in m.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-			if ((f.FieldType == typeof(GameObject) || f.FieldType.Namespace == "UnityEngine.UI") && f.GetValue(m) == null)
-			{
-				GameObject c = Child(root, f.Name);
-				f.SetValue(m, f.FieldType == typeof(GameObject) ? c : (object)c.AddComponent(f.FieldType));
-			}
-	}
-
-	static void Webview(GameObject view)
-	{
-		Child(view, "NewsWebview").AddComponent<RectTransform>();
-		Child(view, "IconLoading");
-		view.SetActive(false);
-	}
-
-	internal static T Find<T>() where T : Object { return Object.FindObjectsOfType<T>().LastOrDefault(); }
-
-	internal static string Key(string key) { return MyLocalizationManager.LoadKey(key); }
-
 	static void SaveSlot(int slot)
 	{
 		string path = GameSave.Instance.GetSlotPath(slot);
 		System.IO.File.WriteAllBytes(path, new byte[] { 1 });
-	}
-
-	static void SignIn()
-	{
-		ServicesManager.Instance.PlatformSignin(null);
-		EngineHost.RunFrames(10);
-		Assert.True(AccountManager.Instance.IsAuthenticated);
 	}
 
 	static void AssertPlaying(bool banner = true)
@@ -123,15 +36,34 @@ public class MainMenuTests : EngineTest
 		Assert.Equal(banner, MoPub.DestroyedBanners.Count > 0);
 	}
 
-	// J9: no interstitial is ready, so the loading-ad dialog waits for it; a second tap within 0.5 s
-	// is ignored; the ad loads, shows, and its dismissal opens the game with music and banner gone.
+	// Start button: the menu preloads an interstitial once sign-in is settled; Start shows it at once
+	// and its dismissal opens the game with music and banner gone.
 	[Fact]
-	public void StartWaitsForTheInterstitialThenPlays()
+	public void StartShowsThePreloadedInterstitialThenPlays()
 	{
 		MainMenuScene menu = Open();
 		Find<MainMenuAnimator>().PlayMusic();
 		EngineHost.RunFor(1);
 		Assert.True(Find<AudioController>().audioSource.isPlaying);
+		AdsManager ads = Find<AdsManager>();
+		Assert.True(ads.IsInterstitialLoaded());
+
+		menu.OnBtnStartClicked();
+		Assert.Null(Find<DialogLoadingAd>());
+		Assert.False(ads.IsInterstitialLoaded());
+		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+		EngineHost.RunFrames(10);
+		AssertPlaying();
+	}
+
+	// Start button with the interstitial used up: the loading-ad dialog waits for the next one; a
+	// second tap within 0.5 s is ignored; the ad loads, shows, and its dismissal opens the game.
+	[Fact]
+	public void StartWaitsForTheInterstitialThenPlays()
+	{
+		MainMenuScene menu = Open();
+		Find<AdsManager>().ShowInterstitial();
+		EngineHost.RunFrames(3);
 
 		menu.OnBtnStartClicked();
 		menu.OnBtnStartClicked();
@@ -143,7 +75,8 @@ public class MainMenuTests : EngineTest
 		AssertPlaying();
 	}
 
-	// J9 rules: the prompts that come before play, and the paths that play at once or after the ad.
+	// Start-button rules: the prompts that come before play, and the paths that play at once or
+	// after the ad.
 	[Theory]
 	[InlineData("reconnect")]
 	[InlineData("rateUs")]
@@ -152,7 +85,6 @@ public class MainMenuTests : EngineTest
 	[InlineData("offline")]
 	[InlineData("noAds")]
 	[InlineData("blocked")]
-	[InlineData("adReady")]
 	[InlineData("noAd")]
 	public void StartBranches(string branch)
 	{
@@ -165,9 +97,9 @@ public class MainMenuTests : EngineTest
 		if (branch == "offline") EngineHost.Reachability = NetworkReachability.NotReachable;
 		if (branch == "blocked") AgeGatePolicy.IsAdsAvailable = false;
 		AdsManager ads = Find<AdsManager>();
-		if (branch == "adReady") ads.LoadInterstitial();
 		if (branch == "noAd") ads.isAdsManagerInited = false;
 		EngineHost.RunFrames(3);
+		if (branch == "noAds") Assert.False(ads.IsInterstitialLoaded());
 		foreach (BaseGameDialog open in Object.FindObjectsOfType<BaseGameDialog>()) open.OnCloseClicked("");
 		EngineHost.Frame();
 
@@ -201,45 +133,49 @@ public class MainMenuTests : EngineTest
 		AssertPlaying(branch != "noAd");
 	}
 
-	// J13: signed in, the store answers unpaid, so the purchase fails and its loading dialog closes;
-	// once a purchase is allowed it is verified, confirmed, the role updated and ads are gone; a stale
-	// inventory then meets "Item Already Owned".
-	[Fact]
-	public void RemoveAdsPurchase()
+	// Remove ads, this game or all games: signed in, the store answers unpaid, so the purchase fails
+	// and its loading dialog closes; once a purchase is allowed it is verified, confirmed, the role
+	// updated and ads are gone; a stale inventory then meets "Item Already Owned".
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void RemoveAdsPurchase(bool allGames)
 	{
 		MainMenuScene menu = Open();
 		SignIn();
 		menu.OnNoAdsButtonClicked("");
 		DialogRemoveAds dialog = Find<DialogRemoveAds>();
-		Assert.True(dialog.btnThisGame.activeSelf);
-		Assert.Equal("$0.99", dialog.txtPriceThisGame.text);
-		dialog.OnBtnThisGameClicked();
+		System.Action buy = allGames ? dialog.OnBtnAllGamesClicked : dialog.OnBtnThisGameClicked;
+		Assert.True((allGames ? dialog.btnAllGames : dialog.btnThisGame).activeSelf);
+		Assert.Equal("$0.99", (allGames ? dialog.txtPriceAllGames : dialog.txtPriceThisGame).text);
+		buy();
 		Assert.NotNull(GameManager.mLoadingDialog);
 		EngineHost.RunFrames(3);
 		Assert.True(GameManager.mLoadingDialog == null);
 		Assert.Null(Find<DialogLoading>());
 		Assert.False(AccountManager.Instance.IsNoAdsVersion);
 
-		OpenIAB.TestAllowPurchase(IAPManager.SKU_REMOVE_ADS_THIS_GAME);
-		dialog.OnBtnThisGameClicked();
+		OpenIAB.TestAllowPurchase(allGames ? IAPManager.SKU_REMOVE_ADS_ALL_GAMES : IAPManager.SKU_REMOVE_ADS_THIS_GAME);
+		buy();
 		EngineHost.RunFrames(5);
 		DialogConfirmation success = Find<DialogConfirmation>();
 		Assert.Equal(Key("_DIALOG_TITLE_PURCHASE_NO_ADS_SUCCESS"), success.txtTitle.text);
 		success.OnButtonClicked();
 		EngineHost.RunFrames(5);
-		Assert.True(AccountManager.Instance.IsPremiumUser);
+		Assert.Equal(allGames, AccountManager.Instance.IsSubscribeUser);
 		Assert.True(AccountManager.Instance.IsNoAdsVersion);
-		Assert.Equal(Key("_DIALOG_CONTENT_REMOVE_ADS_THIS_GAME"), Find<DialogConfirmation>().txtContent.text);
+		Assert.Equal(Key(allGames ? "_DIALOG_CONTENT_REMOVE_ADS_ALL_GAME" : "_DIALOG_CONTENT_REMOVE_ADS_THIS_GAME"), Find<DialogConfirmation>().txtContent.text);
 		Assert.True(GameManager.mLoadingDialog == null);
 		Find<DialogConfirmation>().OnButtonClicked();
 		Assert.Null(Find<DialogRemoveAds>());
+		if (allGames) return;
 
 		menu.RemoveAdsThisGame();
 		EngineHost.RunFrames(3);
 		Assert.Equal(Key("_DIALOG_CONTENT_PURCHASE_NO_ADS_ERROR_ALREADY_OWNED"), Find<DialogConfirmation>().txtContent.text);
 	}
 
-	// J13 gates: offline retries the tap, and the retry unauthenticated asks to sign in.
+	// Remove-ads gates: offline retries the tap, and the retry unauthenticated asks to sign in.
 	[Fact]
 	public void RemoveAdsNeedsConnectionAndSignIn()
 	{
@@ -253,8 +189,8 @@ public class MainMenuTests : EngineTest
 		Assert.Null(Find<DialogRemoveAds>());
 	}
 
-	// J11: from the menu every row shows; the music toggle is stored and stops or plays the menu
-	// music; the Facebook row and invite; a sign-in change refreshes the dialog.
+	// Settings: from the menu every row shows; the music toggle is stored and stops or plays the
+	// menu music; the Facebook row and invite; a sign-in change refreshes the dialog.
 	[Fact]
 	public void SettingsFromTheMenu()
 	{
@@ -288,9 +224,10 @@ public class MainMenuTests : EngineTest
 		Assert.True(settings.musicToggle.isOn);
 	}
 
-	// J12: controls and e-mail dialogs; the news check finds published news (first 0.5 s after
-	// enabling, then every 120 s), the news page clears the alert and the back key closes it back
-	// to the menu with the banner; back with nothing open asks to exit, then closes that prompt.
+	// Menu buttons: controls and e-mail dialogs; the news check finds published news (first 0.5 s
+	// after enabling, then every 120 s), the news page clears the alert and the back key closes it
+	// back to the menu with the banner; back with nothing open asks to exit, then closes that
+	// prompt.
 	[Fact]
 	public void MenuButtonsNewsAndBackKey()
 	{
@@ -334,7 +271,7 @@ public class MainMenuTests : EngineTest
 		Assert.Null(Find<Dialog2Buttons>());
 	}
 
-	// J12: more games offline retries; online it shows once until the screen is dismissed.
+	// More games: offline retries; online it shows once until the screen is dismissed.
 	[Fact]
 	public void MoreGames()
 	{
@@ -352,19 +289,29 @@ public class MainMenuTests : EngineTest
 		Assert.False(ads.isShowingNativeMoreGamesScreen);
 	}
 
-	// J12: the first launch opens the offer once prices are known and turns the permissions on.
+	// The first launch opens the offer once prices are known and turns the permissions on; on a
+	// later start (second app open) the menu shows the cross-promotion interstitial once.
 	[Fact]
 	public void FirstLaunchOfferThenCrossPromotion()
 	{
+		PlayerPrefs.SetInt("key_count_app_open", 1);
 		Open(firstLaunch: true, age: 9);
 		EngineHost.RunFor(1.5f);
 		DialogDorbetorForever offer = Find<DialogDorbetorForever>();
 		Assert.Equal("$0.99", offer.txtPrice.text);
 		Assert.False(AgeGateGG.FirstTimeLauchGame);
 		Assert.True(AgeGatePolicy.IsPushNotificationsAvailable && AgeGatePolicy.IsSocialNetworksAvailable && AgeGatePolicy.IsAdsAvailable);
+		AdsManager ads = Find<AdsManager>();
+		Assert.False(ads.hasXPromoShowed);
+		Assert.True(Tapdaq.AdManager.IsInterstitialReadyWithTag("main_menu"));
+
+		SceneManager.LoadScene("MainMenu");
+		EngineHost.RunFrames(3);
+		Assert.True(ads.hasXPromoShowed);
+		Assert.False(Tapdaq.AdManager.IsInterstitialReadyWithTag("main_menu"));
 	}
 
-	// J12: after reconnecting, a paid player with an offline save is asked once to upload it.
+	// After reconnecting, a paid player with an offline save is asked once to upload it.
 	[Fact]
 	public void CloudSaveTransferPromptOnce()
 	{
@@ -380,9 +327,9 @@ public class MainMenuTests : EngineTest
 		Assert.Null(Find<Dialog2Buttons>());
 	}
 
-	// J10: Load offline retries, unauthenticated asks to sign in; while the sign-in's sync runs a
-	// syncing dialog waits, a timeout offers try again / continue, and the retried sync ends in the
-	// load dialog; single play offline plays at once.
+	// Start dialog: Load offline retries, unauthenticated asks to sign in; while the sign-in's sync
+	// runs a syncing dialog waits, a timeout offers try again / continue, and the retried sync ends
+	// in the load dialog; single play offline plays at once.
 	[Fact]
 	public void StartDialogLoadAndPlay()
 	{
@@ -422,10 +369,10 @@ public class MainMenuTests : EngineTest
 		AssertPlaying();
 	}
 
-	// J14: consent gates OK, a bad address shows the error, "don't show again" flips and persists,
-	// the privacy policy opens in the web view; a valid address is stored and posted to the list:
-	// a new one is subscribed, the offer hidden for good and play goes on; a repeated one shows the
-	// list's error title.
+	// Newsletter: consent gates OK, a bad address shows the error, "don't show again" flips and
+	// persists, the privacy policy opens in the web view; a valid address is stored and posted to
+	// the list: a new one is subscribed, the offer hidden for good and play goes on; a repeated one
+	// shows the list's error title.
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -470,7 +417,7 @@ public class MainMenuTests : EngineTest
 		}
 	}
 
-	// J15: the credits format filled with the four coloured names, then the version line.
+	// Credits: the format filled with the four coloured names, then the version line.
 	[Fact]
 	public void Credits()
 	{
@@ -484,7 +431,7 @@ public class MainMenuTests : EngineTest
 			Find<DialogCredit>().contentText.text);
 	}
 
-	// J16: the movie loads and plays with sound; a hard press switches to the highlight view and a
+	// The movie loads and plays with sound; a hard press switches to the highlight view and a
 	// release back; with no movie, a crossfaded slide every timePerPage + fadeTime, then the movie
 	// again after two; the animator's hooks play their sound and the music.
 	[Fact]

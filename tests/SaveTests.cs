@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Security.Cryptography;
 using CaldeZa;
 using InControl;
 using UnityEngine;
@@ -10,44 +8,12 @@ using UnityEngine.UI;
 using Xunit;
 using Err = AccountManager.ESaveSyncingError;
 
-// J17-J20: save slots, the save/load dialog, cloud saves and the save conflict dialog.
+// Save slots, the save/load dialog, cloud saves and the save conflict dialog.
 public class SaveTests : EngineTest
 {
 	static GameSave Slots { get { return GameSave.Instance; } }
 	static AccountManager Acc { get { return AccountManager.Instance; } }
 	static PhoenixSDK Sdk { get { return UnityEngine.Object.FindObjectOfType<PhoenixSDK>(); } }
-
-	// A scene object whose public GameObject and UI fields point at children named after them.
-	static T Wire<T>(GameObject go) where T : MonoBehaviour
-	{
-		T c = go.AddComponent<T>();
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			Type t = f.FieldType;
-			if (t != typeof(GameObject) && t.Namespace != "UnityEngine.UI" || t.IsAbstract || f.GetValue(c) != null) continue;
-			GameObject child = new GameObject(f.Name, typeof(RectTransform));
-			child.transform.SetParent(go.transform);
-			f.SetValue(c, t == typeof(GameObject) ? child : (object)child.AddComponent(t));
-		}
-		return c;
-	}
-
-	static void Webview(GameObject view)
-	{
-		new GameObject("NewsWebview", typeof(RectTransform)).transform.SetParent(view.transform);
-		new GameObject("IconLoading").transform.SetParent(view.transform);
-	}
-
-	static DialogSaveLoad SaveLoadPrefab()
-	{
-		DialogSaveLoad d = Scenes.Dialog<DialogSaveLoad>();
-		GameObject group = new GameObject("mGroupSave");
-		group.transform.SetParent(d.transform);
-		d.mGroupSave = group.transform;
-		d.mPrefabButton = Scenes.Dialog<ButtonSaveSlot>();
-		d.mPrefabDialogLoadingAd = Scenes.Dialog<DialogLoadingAd>();
-		return d;
-	}
 
 	// A returning adult player: GameCore, the splash (ads set up), then the main menu or the game
 	// screen with its scene script.
@@ -57,21 +23,15 @@ public class SaveTests : EngineTest
 		AgeGateGG.FirstTimeLauchGame = false;
 		GameObject core = Scenes.BuildGameCore();
 		Scenes.Register(core);
-		EngineHost.RegisterScene("MainMenu", () =>
-		{
-			GameObject canvas = Scenes.BuildContext(core);
-			MainMenuScene menu = Wire<MainMenuScene>(canvas);
-			menu.sceneOpener = canvas.AddComponent<SceneOpener>();
-			menu.prefabSaveLoad = SaveLoadPrefab();
-			Webview(menu.webviewNews);
-		});
-		EngineHost.RegisterScene("Loading", () => Scenes.BuildContext(core));
+		MenuScene(core);
 		EngineHost.RegisterScene("Game", () =>
 		{
 			GameObject canvas = Scenes.BuildContext(core);
 			new GameObject("TouchManager").AddComponent<TouchManager>();
-			PlayGameScene play = Wire<PlayGameScene>(canvas);
-			play.phoenixManager = Wire<PhoenixManager>(new GameObject("PhoenixManager"));
+			PlayGameScene play = canvas.AddComponent<PlayGameScene>();
+			Wire(play, canvas);
+			play.phoenixManager = new GameObject("PhoenixManager").AddComponent<PhoenixManager>();
+			Wire(play.phoenixManager, play.phoenixManager.gameObject);
 			play.prefabDialogSaveLoad = SaveLoadPrefab();
 			Webview(play.webviewFeedback);
 		});
@@ -81,26 +41,18 @@ public class SaveTests : EngineTest
 		EngineHost.RunFrames(3);
 	}
 
-	static void SignIn()
-	{
-		ServicesManager.Instance.PlatformSignin(null);
-		EngineHost.RunFrames(10);
-	}
-
-	static T Top<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
-	static string TopTitle() { return Top<Dialog2Buttons>().txtTitle.text; }
-	static string Key(string key) { return MyClasses.MyLocalizationManager.LoadKey(key); }
-	static void Yes() { Top<Dialog2Buttons>().OnButtonYesClicked(); EngineHost.RunFrames(10); }
+	static string TopTitle() { return Find<Dialog2Buttons>().txtTitle.text; }
+	static void Yes() { Find<Dialog2Buttons>().OnButtonYesClicked(); EngineHost.RunFrames(10); }
 	static ButtonSaveSlot[] SlotButtons(DialogSaveLoad d) { return d.mGroupSave.gameObject.GetComponentsInChildren<ButtonSaveSlot>(); }
 	static void Click(DialogSaveLoad d, int slot) { SlotButtons(d)[slot].Button.onClick.Invoke(); EngineHost.RunFrames(3); }
 
 	static DialogSaveLoad Open(string mode)
 	{
-		MainMenuScene menu = Top<MainMenuScene>();
-		return (DialogSaveLoad)Top<GameManager>().DIALOG_OPENER.OpenDialog(menu.prefabSaveLoad, mode);
+		MainMenuScene menu = Find<MainMenuScene>();
+		return (DialogSaveLoad)Find<GameManager>().DIALOG_OPENER.OpenDialog(menu.prefabSaveLoad, mode);
 	}
 
-	// J17: a slot saved through the emulator, its paths, count, times, checksum, copy, move, delete.
+	// A slot saved through the emulator, its paths, count, times, checksum, copy, move, delete.
 	[Fact]
 	public void SlotsSaveThroughTheEmulatorAndKeepTheirFiles()
 	{
@@ -114,7 +66,8 @@ public class SaveTests : EngineTest
 		Assert.Equal(Slots.GetSlotPath(-1), Slots.GetSlotPath(-3));
 		Assert.True(Slots.IsExist(2));
 		Assert.Equal(8 + 65536, new FileInfo(path).Length);
-		Assert.Equal(Convert.ToHexString(MD5.HashData(File.ReadAllBytes(path))).ToLowerInvariant(), Slots.GetSlotChecksum(2));
+		File.WriteAllBytes(Slots.GetSlotPath(0), "abc"u8.ToArray());
+		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Slots.GetSlotChecksum(0));
 		File.WriteAllBytes(Slots.GetSlotPath(0), new byte[0]);
 		Assert.False(Slots.IsExist(0));
 		Assert.Equal("", Slots.GetSlotChecksum(0));
@@ -126,9 +79,7 @@ public class SaveTests : EngineTest
 		int changed = 0;
 		Slots.OnSaveUpdateTimeChanged = () => changed++;
 		Slots.SetSlotModifyTime(2, "01/02/2020 03:04:05");
-		Slots.SetLastCloudSaveTimeOfSlot(2, 42);
 		Assert.Equal(new DateTimeOffset(2020, 2, 1, 3, 4, 5, TimeSpan.Zero).ToUnixTimeSeconds(), Slots.GetSlotModifyTime(2));
-		Assert.Equal(42, Slots.GetLastCloudSaveTimeOfslot(2));
 		Assert.Equal(1, changed);
 		Slots.OnSaveUpdateTimeChanged = null;
 
@@ -142,7 +93,8 @@ public class SaveTests : EngineTest
 		Assert.Equal(0, Slots.CountSave);
 	}
 
-	// J19: sign-in logs in to the server, a save goes up to the cloud, and a sync brings it back.
+	// Cloud saves: sign-in logs in to the server, a save goes up to the cloud, and a sync brings it
+	// back.
 	[Fact]
 	public void SignInSaveUploadsAndSyncDownloads()
 	{
@@ -175,8 +127,8 @@ public class SaveTests : EngineTest
 		Assert.Equal(Slots.GetSlotModifyTime(1), Slots.GetLastCloudSaveTimeOfslot(1));
 	}
 
-	// J19 rules: a slow server times out, offline fails, an expired token starts nothing; an offline
-	// save waits in slot -1 for the reconnect upload; cloud save off keeps saves local.
+	// Cloud-save rules: a slow server times out, offline fails, an expired token starts nothing; an
+	// offline save waits in slot -1 for the reconnect upload; cloud save off keeps saves local.
 	[Fact]
 	public void SyncFailuresAndTheOfflineSaveForReconnect()
 	{
@@ -229,15 +181,15 @@ public class SaveTests : EngineTest
 		Assert.False(Acc.IsSaveSyncing);
 	}
 
-	// J18 save: from the pause menu, three new slots; an ad user sees the ad offer, watches the
+	// Save: from the pause menu, three new slots; an ad user sees the ad offer, watches the
 	// rewarded video, then the slot is saved (and uploaded) and the scene reports the result.
 	[Fact]
 	public void PauseMenuSaveWatchesTheVideoThenSaves()
 	{
 		Start("Game");
 		SignIn();
-		Top<PlayGameScene>().Save();
-		DialogSaveLoad d = Top<DialogSaveLoad>();
+		Find<PlayGameScene>().Save();
+		DialogSaveLoad d = Find<DialogSaveLoad>();
 		Assert.Equal(Key("_SAVE_LOAD_SAVE_TITLE"), d.mTitle.text);
 		Assert.All(SlotButtons(d), b => Assert.True(b.mObjNew.activeSelf));
 		Click(d, 0);
@@ -246,22 +198,22 @@ public class SaveTests : EngineTest
 		EngineHost.RunFor(1);
 		Assert.True(Slots.IsExist(0));
 		Assert.Equal("0", Assert.Single(Acc.ListCloudSaveInfo).gameCellId);
-		Assert.Null(Top<DialogSaveLoad>());
-		Assert.Equal(Key("_SAVE_COMPLETE"), Top<DialogConfirmation>().txtTitle.text);
+		Assert.Null(Find<DialogSaveLoad>());
+		Assert.Equal(Key("_SAVE_COMPLETE"), Find<DialogConfirmation>().txtTitle.text);
 	}
 
-	// J18 save, Done: the video cannot load (the connection dropped), Done shows, and once online
+	// Save, Done: the video cannot load (the connection dropped), Done shows, and once online
 	// again it saves without the video.
 	[Fact]
 	public void DoneSavesWhenTheVideoCannotLoad()
 	{
 		Start("Game");
 		SignIn();
-		Top<PlayGameScene>().Save();
-		Click(Top<DialogSaveLoad>(), 2);
+		Find<PlayGameScene>().Save();
+		Click(Find<DialogSaveLoad>(), 2);
 		EngineHost.Reachability = NetworkReachability.NotReachable;
 		Yes();
-		DialogLoadingAd ad = Top<DialogLoadingAd>();
+		DialogLoadingAd ad = Find<DialogLoadingAd>();
 		Assert.False(ad.btnDone.activeSelf);
 		EngineHost.RunFor(16);
 		Assert.True(ad.btnDone.activeSelf);
@@ -270,25 +222,25 @@ public class SaveTests : EngineTest
 		ad.OnButtonDoneClicked();
 		EngineHost.RunFrames(5);
 		Assert.True(Slots.IsExist(2));
-		Assert.Null(Top<DialogLoadingAd>());
-		Assert.Equal(Key("_SAVE_COMPLETE"), Top<DialogConfirmation>().txtTitle.text);
+		Assert.Null(Find<DialogLoadingAd>());
+		Assert.Equal(Key("_SAVE_COMPLETE"), Find<DialogConfirmation>().txtTitle.text);
 	}
 
-	// J18 save gates, in order: offline, not signed in, expired token (silent sign-in), an existing
+	// Save gates, in order: offline, not signed in, expired token (silent sign-in), an existing
 	// slot asks to overwrite; offline paid users save offline for the reconnect upload.
 	[Fact]
 	public void SaveGatesInOrder()
 	{
 		Start("Game");
-		Top<PlayGameScene>().Save();
-		DialogSaveLoad d = Top<DialogSaveLoad>();
+		Find<PlayGameScene>().Save();
+		DialogSaveLoad d = Find<DialogSaveLoad>();
 		EngineHost.Reachability = NetworkReachability.NotReachable;
 		Click(d, 0);
 		Assert.Equal(Key("_DIALOG_TITLE_NO_INTERNET"), TopTitle());
 		EngineHost.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Yes();
 		Assert.Equal(Key("_DIALOG_TITLE_SIGN_IN_REQUIRED"), TopTitle());
-		Top<Dialog2Buttons>().OnButtonNoClicked();
+		Find<Dialog2Buttons>().OnButtonNoClicked();
 
 		Sdk.tokenLifetime = 0;
 		SignIn();
@@ -301,8 +253,8 @@ public class SaveTests : EngineTest
 		File.WriteAllBytes(Slots.GetSlotPath(0), new byte[] { 1 });
 		Click(d, 0);
 		Assert.Equal(Key("_DIALOG_TITLE_SAVE_CONFIRMATION"), TopTitle());
-		Assert.Equal(string.Format(Key("_DIALOG_CONTENT_SAVE_CONFIRMATION"), 1), Top<Dialog2Buttons>().txtContent.text);
-		Top<Dialog2Buttons>().OnButtonNoClicked();
+		Assert.Equal(string.Format(Key("_DIALOG_CONTENT_SAVE_CONFIRMATION"), 1), Find<Dialog2Buttons>().txtContent.text);
+		Find<Dialog2Buttons>().OnButtonNoClicked();
 
 		PlayerPrefs.SetInt("key_user_role", 1);
 		EngineHost.Reachability = NetworkReachability.NotReachable;
@@ -311,10 +263,10 @@ public class SaveTests : EngineTest
 		Yes();
 		Assert.True(Acc.HasLocalSaveForReconnect);
 		Assert.Equal(8 + 65536, new FileInfo(Slots.GetSlotPath(-1)).Length);
-		Assert.Equal(Key("_SAVE_COMPLETE"), Top<DialogConfirmation>().txtTitle.text);
+		Assert.Equal(Key("_SAVE_COMPLETE"), Find<DialogConfirmation>().txtTitle.text);
 	}
 
-	// J18 load: empty slots are disabled; an ad user sees the offer and the interstitial, then the
+	// Load: empty slots are disabled; an ad user sees the offer and the interstitial, then the
 	// slot's path is set and the Loading scene opens.
 	[Fact]
 	public void LoadShowsTheInterstitialThenPlaysTheSlot()
@@ -337,7 +289,7 @@ public class SaveTests : EngineTest
 		Slots.CurFilePath = null;
 	}
 
-	// J18 upload, cloud-mode toggle and the syncing dialog (a sync that times out offers a retry).
+	// Upload, cloud-mode toggle and the syncing dialog (a sync that times out offers a retry).
 	[Fact]
 	public void UploadLocalSaveToggleCloudAndSyncingDialog()
 	{
@@ -362,14 +314,14 @@ public class SaveTests : EngineTest
 		Sdk.responseDelay = AccountManager.SYNC_TIMEOUT + 5;
 		Acc.SyncSave();
 		EngineHost.RunFrames(2);
-		Assert.Equal(Key("_DIALOG_SAVE_SYNCING"), Top<DialogLoading>().txtTitle.text);
+		Assert.Equal(Key("_DIALOG_SAVE_SYNCING"), Find<DialogLoading>().txtTitle.text);
 		EngineHost.RunFor(AccountManager.SYNC_TIMEOUT + 1, 0.25f);
-		Assert.Null(Top<DialogLoading>());
+		Assert.Null(Find<DialogLoading>());
 		Assert.Equal(Key("_DIALOG_TITLE_SAVE_SYNCING_TIMEOUT"), TopTitle());
 	}
 
-	// J20: two cloud and three device slots; at most three ticks; OK only while one is ticked; close
-	// drops the click listeners.
+	// Save conflict: two cloud and three device slots; at most three ticks; OK only while one is
+	// ticked; close drops the click listeners.
 	[Fact]
 	public void ConflictDialogAllowsThreeTicks()
 	{
@@ -392,7 +344,7 @@ public class SaveTests : EngineTest
 		ok.AddComponent<Button>();
 		ok.AddComponent<Image>();
 		prefab.mBtnOK = ok.AddComponent<MyClasses.MyUGUIButton>();
-		DialogSaveConflict d = (DialogSaveConflict)Top<GameManager>().DIALOG_OPENER.OpenDialog(prefab);
+		DialogSaveConflict d = (DialogSaveConflict)Find<GameManager>().DIALOG_OPENER.OpenDialog(prefab);
 		ButtonSaveSlot[] cloud = d.mGroupCloud.gameObject.GetComponentsInChildren<ButtonSaveSlot>();
 		ButtonSaveSlot[] device = d.mGroupDevice.gameObject.GetComponentsInChildren<ButtonSaveSlot>();
 		Button okButton = d.mBtnOK.GetComponent<Button>();

@@ -16,7 +16,6 @@ public class SocialTests : EngineTest
 	FacebookSignIn fbRow;
 	GameCenterSignIn gcRow;
 
-	static string Key(string key) { return MyClasses.MyLocalizationManager.LoadKey(key); }
 	static bool Shown(string key) { return Object.FindObjectsOfType<DialogConfirmation>().Any(d => d.txtContent.text == Key(key)); }
 	static FacebookManager Fb { get { return Object.FindObjectOfType<FacebookManager>(); } }
 
@@ -54,7 +53,7 @@ public class SocialTests : EngineTest
 		return play;
 	}
 
-	// J29: the Facebook row logs in, relabels and shows its signed mark, then logs out.
+	// Facebook: the row logs in, relabels and shows its signed mark, then logs out.
 	[Fact]
 	public void FacebookRowLogsInAndOutWithItsLabel()
 	{
@@ -72,8 +71,8 @@ public class SocialTests : EngineTest
 		Assert.Equal(Key("_SIGN_IN_FACEBOOK"), fbRow.text.text);
 	}
 
-	// J29: a share asked while logged out logs in, asks publish permission, uploads the frame as an
-	// upright PNG (first PNG row = the emulator's top line) and shares the photo's link.
+	// Facebook: a share asked while logged out logs in, asks publish permission, uploads the frame
+	// as an upright PNG (first PNG row = the emulator's top line) and shares the photo's link.
 	[Fact]
 	public void ShareWhileLoggedOutUploadsTheFlippedFrameAndSharesItsLink()
 	{
@@ -98,7 +97,7 @@ public class SocialTests : EngineTest
 		Assert.Null(GameManager.mLoadingDialog);
 	}
 
-	// J29: an invite asked while logged out is sent after the login.
+	// Facebook: an invite asked while logged out is sent after the login.
 	[Fact]
 	public void InviteWhileLoggedOutRunsAfterTheLogin()
 	{
@@ -150,8 +149,8 @@ public class SocialTests : EngineTest
 
 	static bool SignedIn { get { return ServicesManager.Instance.hasSignedInBefore && ServicesManager.Instance.isAccessTokenValid(); } }
 
-	// J30: the sign-in row signs in to the platform, then to the game server with the auth code, and
-	// relabels; pressed again it signs out of both.
+	// Platform sign-in: the row signs in to the platform, then to the game server with the auth
+	// code, and relabels; pressed again it signs out of both.
 	[Fact]
 	public void SignInRowSignsInToPlatformAndServerThenOut()
 	{
@@ -230,9 +229,9 @@ public class SocialTests : EngineTest
 
 	static T Prefab<T>() where T : MonoBehaviour { return Object.Instantiate(Scenes.Dialog<T>()); }
 
-	// J31: a reported score is kept locally and on the board; the Friends tab (switched to once)
-	// loads the board, the users are loaded, and the rows show ranks: the player's outlined, ranks
-	// 1-3 of others coloured.
+	// Leaderboard: a reported score is kept locally and on the board; the Friends tab (switched to
+	// once) loads the board, the users are loaded, and the rows show ranks: the player's outlined,
+	// ranks 1-3 of others coloured.
 	[Fact]
 	public void ReportedScoreLoadsIntoTheLeaderboardRows()
 	{

@@ -10,8 +10,8 @@ using Zenject;
 
 public class StartTests : EngineTest
 {
-	// J1: the splash binds and injects GameCore once, runs the first-time ads set-up, and the game
-	// screen steps the emulator into the RawImage and FPS text.
+	// App start: the splash binds and injects GameCore once, runs the first-time ads set-up, and
+	// the game screen steps the emulator into the RawImage and FPS text.
 	[Fact]
 	public void SplashThenGameScreenRunsTheEmulator()
 	{

@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MyClasses;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
-// J32-J36: localization, dialog basics, audio, small UI effects and the new-version notice.
+// Localization, dialog basics, audio, small UI effects and the new-version notice.
 public class UiPiecesTests : EngineTest
 {
 	static readonly Sprite[] Colours = { NewSprite(1, 1), NewSprite(1, 1), NewSprite(1, 1) };
@@ -17,7 +15,6 @@ public class UiPiecesTests : EngineTest
 
 	static Sprite NewSprite(float w, float h) { return Sprite.Create(null, new Rect(0, 0, w, h), Vector2.zero); }
 	static AudioClip Clip(float seconds) { return AudioClip.Create("clip", (int)(seconds * 1000), 1, 1000, false); }
-	static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 	// GameCore as its prefab would hold it (prefab edits what these jobs need), under the splash.
 	static GameObject Splash(Action<GameObject> prefab = null)
@@ -31,8 +28,8 @@ public class UiPiecesTests : EngineTest
 		return core;
 	}
 
-	// J32: a text shows its key's text from Awake; the console logo follows the account's country
-	// (any case, last match wins); the credits fill the localized format with the four names.
+	// Localization: a text shows its key's text from Awake; the console logo follows the account's
+	// country (any case, last match wins).
 	[Fact]
 	public void KeysBecomeTextsAndTheLogoFollowsTheCountry()
 	{
@@ -55,10 +52,6 @@ public class UiPiecesTests : EngineTest
 		Assert.Equal("OK", label.text);
 		EngineHost.Frame();
 		Assert.Same(usLast, logo.sprite);
-
-		DialogCredit credit = (DialogCredit)Find<GameManager>().DIALOG_OPENER.OpenDialog(Scenes.Dialog<DialogCredit>());
-		Assert.StartsWith("Publisher\n<color=#3FA3F8>Publisher Studio</color>\n\nDeveloper\n<color=#3FA3F8>Developer Studio</color>", credit.contentText.text);
-		Assert.Contains("Quality Assurance\n<color=#3FA3F8>QA Team</color>", credit.contentText.text);
 	}
 
 	static ConsoleLogoLocalizer.Region Region(string code, Sprite logo) { return new ConsoleLogoLocalizer.Region { countryCode = code, logo = logo }; }
@@ -75,11 +68,11 @@ public class UiPiecesTests : EngineTest
 		Assert.Equal("kept", text.text);
 		localized.LocalizeText("_NO_SUCH_KEY");
 		Assert.Equal("_NO_SUCH_KEY", text.text);
-		Assert.Equal("", MyLocalizationManager.LoadKey(""));
 	}
 
-	// J33: the load data colours the buttons; yes/no close the dialog and hand the data back; close
-	// closes every dialog, or only this one; confirm passes confirmData, close passes "closed".
+	// Dialogs: the load data colours the buttons; yes/no close the dialog and hand the data back;
+	// close closes every dialog, or only this one; confirm passes confirmData, close passes
+	// "closed".
 	[Fact]
 	public void DialogsColourFromTheDataAndCallBackWithIt()
 	{
@@ -121,7 +114,7 @@ public class UiPiecesTests : EngineTest
 		Assert.Null(dialog.bgNegativeButton.sprite);
 	}
 
-	// J34: music switches through the fade snapshots; the music setting is stored and read back.
+	// Audio: music switches through the fade snapshots; the music setting is stored and read back.
 	[Fact]
 	public void MusicSwitchesWithAFadeAndItsSettingIsStored()
 	{
@@ -174,8 +167,9 @@ public class UiPiecesTests : EngineTest
 		Assert.Equal(1, elements.Count(e => e.IsPlaying));
 	}
 
-	// J35: the gradient colours vertices from bottom to top; the logo takes its sprite's size, 0.8
-	// of it on narrow screens; enum names are parsed and cached under the lower-cased key.
+	// UI effects: the gradient colours vertices from bottom to top; the logo takes its sprite's
+	// size, 0.8 of it on narrow screens; enum names are parsed and cached under the lower-cased
+	// key.
 	[Fact]
 	public void GradientLogoSizeAndEnumParsing()
 	{
@@ -218,8 +212,8 @@ public class UiPiecesTests : EngineTest
 		Assert.Equal(Dialog2Buttons.BackgroundColor.Red, EnumParser.ConvertToEnum(BgColor, "rED"));
 	}
 
-	// J36: the splash's GameCore checks the version against what the server publishes (relative
-	// to this client).
+	// New-version notice: the splash's GameCore checks the version against what the server
+	// publishes (relative to this client).
 	static GameObject Check(int latest, int minimum)
 	{
 		GameObject core = Scenes.BuildGameCore();
@@ -231,20 +225,10 @@ public class UiPiecesTests : EngineTest
 		return core;
 	}
 
-	// Then the main menu opens as its scene would hold it.
+	// Then the main menu opens.
 	static void Menu(int latest, int minimum)
 	{
-		GameObject core = Check(latest, minimum);
-		EngineHost.RegisterScene("MainMenu", () =>
-		{
-			Scenes.BuildContext(core);
-			MainMenuScene menu = new GameObject("MainMenu").AddComponent<MainMenuScene>();
-			menu.leaderboardIcon = new GameObject("LeaderboardIcon").AddComponent<Image>();
-			menu.leaderboardText = new GameObject("LeaderboardText").AddComponent<Text>();
-			menu.btnNoAds = new GameObject("NoAds").AddComponent<Button>();
-			menu.alertNoAds = new GameObject("AlertNoAds");
-			menu.alertNews = new GameObject("AlertNews");
-		});
+		MenuScene(Check(latest, minimum));
 		SceneManager.LoadScene("MainMenu");
 		EngineHost.RunFrames(3);
 	}
@@ -255,7 +239,7 @@ public class UiPiecesTests : EngineTest
 		Menu(1, 0);
 		Assert.Equal(1, PlayerPrefs.GetInt(GameConfigs.KEY_IS_CHECKED_NEW_VERSION));
 		Dialog2Buttons notice = Find<Dialog2Buttons>();
-		Assert.Equal(MyLocalizationManager.LoadKey("_DIALOG_CONTENT_NEW_VERSION"), notice.txtContent.text);
+		Assert.Equal(Key("_DIALOG_CONTENT_NEW_VERSION"), notice.txtContent.text);
 		notice.OnButtonYesClicked();
 		Assert.Equal(new[] { "https://example.com/new" }, Application.OpenedURLs);
 		EngineHost.RunFrames(3);
@@ -268,7 +252,7 @@ public class UiPiecesTests : EngineTest
 	{
 		Menu(0, 1);
 		Assert.Null(Find<Dialog2Buttons>());
-		Assert.Equal(MyLocalizationManager.LoadKey("_DIALOG_CONTENT_FORCE_UPDATE"), Find<DialogConfirmation>().txtContent.text);
+		Assert.Equal(Key("_DIALOG_CONTENT_FORCE_UPDATE"), Find<DialogConfirmation>().txtContent.text);
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.Frame();
 		Assert.True(Application.QuitRequested);

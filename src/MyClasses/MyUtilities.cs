@@ -54,7 +54,10 @@ namespace MyClasses
 		/// </summary>
 		public static string HashMD5Hex(string filePath)
 		{
-			return Convert.ToHexString(MD5.HashData(File.ReadAllBytes(filePath))).ToLowerInvariant();
+			using (MD5 md5 = MD5.Create())
+			{
+				return BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(filePath))).Replace("-", "").ToLowerInvariant();
+			}
 		}
 	}
 }
