@@ -42,8 +42,10 @@ public class CustomControlItem : MonoBehaviour, IDragHandler
      */
     public void InitPosition(Vector2 ratio)
     {
-        // Records the current position as the fallback before any saved ratio is applied.
-        defaultRatio = CalculateRatio();
+        // Records the current position as the fallback before any saved ratio is applied, once,
+        // so a reset does not record a dragged position.
+        if (defaultRatio == Vector2.zero)
+            defaultRatio = CalculateRatio();
 
         // return immidiately if infinity exist.. this mean that the ratio are not set
         if (ratio.x == Mathf.Infinity && ratio.y == Mathf.Infinity)

@@ -42,9 +42,9 @@ public class DialogGraphicsSettings : BaseGameDialog
 
     public void OnButtonFPSCapPressed()
     {
-        // Cycles 1, 2, 3, then back to 1. When the key is unset this reads 2, so the first press
-        // stores 3.
-        int cap = PlayerPrefs.GetInt(KEY_FPS_CAP, 2);
+        // Cycles 1, 2, 3, then back to 1. When the key is unset this reads 3, the value the label
+        // shows, so the first press stores 1.
+        int cap = PlayerPrefs.GetInt(KEY_FPS_CAP, 3);
         if (cap == 3)
         {
             cap = 1;

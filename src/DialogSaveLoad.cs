@@ -149,6 +149,7 @@ public class DialogSaveLoad: BaseGameDialog
 	protected void OnSaveButtonClicked(int slotIndex)
 	{
 		mCurSlotIndex = slotIndex;
+		isSaveCompleted = false;
 		_SaveStep1 ();
 	}
 
@@ -159,8 +160,8 @@ public class DialogSaveLoad: BaseGameDialog
 	}
 
 	/// <summary>
-	/// Done button of the save loading-ad dialog. It saves only if no save has completed yet. When
-	/// offline it restarts at _SaveStep1 through the no-internet dialog.
+	/// Done button of the save loading-ad dialog. It saves only if no save has completed since the
+	/// slot was clicked. When offline it restarts at _SaveStep1 through the no-internet dialog.
 	/// </summary>
 	private void OnSaveButtonDoneClicked(GameObject sender)
 	{
@@ -346,7 +347,8 @@ public class DialogSaveLoad: BaseGameDialog
             {
                 PhoenixDebug.Log("PHX - REWARD VIDEO LOADED - SHOWING");
                 // Subscribed before showing so the reward is not missed. The handler unsubscribes
-                // itself.
+                // itself; it is taken off first in case a video closed without reward left it on.
+                mAdsManager.onActionRewardedVideoFyberReceivedRewardEvent -= onActionRewardedVideoFyberReceivedRewardEvent;
                 mAdsManager.onActionRewardedVideoFyberReceivedRewardEvent += onActionRewardedVideoFyberReceivedRewardEvent;
 				mAdsManager.ShowRewardedVideoFyber ();
 				mAdsManager.sendAppsFlyerAdViewEvent ("successful_view", "save_game", "");
@@ -374,7 +376,7 @@ public class DialogSaveLoad: BaseGameDialog
 	{
 		if(GameManager.mLoadingDialog != null)
 		{
-			PhoenixDebug.Log("PHX - FINISH LOADING DIALOG: " + mDialogLoadingAd.txtTitle.text);
+			PhoenixDebug.Log("PHX - FINISH LOADING DIALOG: " + GameManager.mLoadingDialog.txtTitle.text);
 			GameManager.mLoadingDialog.FinishedLoading(string.Empty);
 		}
 		PhoenixDebug.Log("PHX - SAVING");
@@ -495,6 +497,7 @@ public class DialogSaveLoad: BaseGameDialog
         if (loadDone)
         {
             mDialogLoadingAd.OnCloseClicked(string.Empty);
+            mAdsManager.onActionRewardedVideoFyberReceivedRewardEvent -= onActionRewardedVideoFyberReceivedRewardEvent;
             mAdsManager.onActionRewardedVideoFyberReceivedRewardEvent += onActionRewardedVideoFyberReceivedRewardEvent;
 			mAdsManager.ShowRewardedVideoFyber ();
         }

@@ -89,7 +89,7 @@ public class DialogStartGame : BaseGameDialog {
         }
         else if (AccountManager.Instance.IsSaveSyncing)
         {
-            if (GameManager.mLoadingDialog == null)
+            if (dialogSyncing == null)
             {
                 // Either callback closes dialogSyncing, then opens the load dialog or a retry
                 // prompt.

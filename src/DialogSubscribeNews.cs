@@ -65,16 +65,16 @@ public class DialogSubscribeNews : BaseGameDialog
     {
         doNotShowThisAgainCheck.SetActive(HideSubscribeDialog);
 
-        // Looked up only when not assigned in the inspector; mWebviewRectTrans is set only in this
-        // branch.
+        // The container is looked up only when not assigned in the inspector; its web view rect and
+        // loading icon are found in either case.
         if (mWebviewDorbetor == null)
         {
             mWebviewDorbetor = MyUtilities.FindChildObject(MyUtilities.FindRootObject("Canvas"), "WebviewDorbetor");
-            mWebviewRectTrans = MyUtilities.FindChildObject(mWebviewDorbetor, "NewsWebview").GetComponent<RectTransform>();
-            mIconLoading = MyUtilities.FindChildObject(mWebviewDorbetor, "IconLoading");
-            if (mIconLoading != null)
-                mIconLoading.SetActive(false);
         }
+        mWebviewRectTrans = MyUtilities.FindChildObject(mWebviewDorbetor, "NewsWebview").GetComponent<RectTransform>();
+        mIconLoading = MyUtilities.FindChildObject(mWebviewDorbetor, "IconLoading");
+        if (mIconLoading != null)
+            mIconLoading.SetActive(false);
 
         emailInputField.keyboardType = TouchScreenKeyboardType.ASCIICapable;
     }

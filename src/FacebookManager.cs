@@ -137,9 +137,14 @@ public class FacebookManager : MonoBehaviour
         System.Buffer.BlockCopy(VideoHandler.DATA, 0, tempData, 0, tempData.Length);
         CurScreenshot.LoadRawTextureData(tempData);
         // Mirroring columns and then rotating 180 degrees nets a top-to-bottom flip: row 0 ends up
-        // as row 239, columns unchanged.
+        // as row 239, columns unchanged. Each step makes a new texture, so the one it replaces is
+        // destroyed.
+        Texture2D previous = CurScreenshot;
         CurScreenshot = FlipScreenshot(CurScreenshot);
+        Destroy(previous);
+        previous = CurScreenshot;
         CurScreenshot = UpSideDownScreenshot(CurScreenshot);
+        Destroy(previous);
     }
 
 
@@ -345,6 +350,7 @@ public class FacebookManager : MonoBehaviour
         {
             yield return null;
             StartCoroutine(WaitForLogoutCallback());
+            yield break;
         }
         if (mAccountStatusCallback != null)
         {

@@ -59,7 +59,9 @@ public class NofiticationPermission: MonoBehaviour
 
 	private void SaveAppDataToFile()
 	{
-		AndroidJavaClass android = new AndroidJavaClass("net.caldeza.games.unity.plugins.pushnotification.NativeNotification");
+		// The native class exists only on Android; elsewhere it is null and nothing is written or
+		// shown.
+		AndroidJavaClass android = Application.platform != RuntimePlatform.Android ? null : new AndroidJavaClass("net.caldeza.games.unity.plugins.pushnotification.NativeNotification");
 		
 		if (android != null)
 		{
@@ -74,7 +76,7 @@ public class NofiticationPermission: MonoBehaviour
 
 	private void ShowNotificationPermission()
 	{
-		AndroidJavaClass android = new AndroidJavaClass("net.caldeza.games.unity.plugins.pushnotification.NativeNotification");
+		AndroidJavaClass android = Application.platform != RuntimePlatform.Android ? null : new AndroidJavaClass("net.caldeza.games.unity.plugins.pushnotification.NativeNotification");
 
 		if (android != null)
 		{

@@ -271,9 +271,13 @@ public class PhoenixManager : MonoBehaviour
 
 	public void SaveGame(string filePath, SaveStateCompleted callback)
 	{
-		// Saves synchronously on the calling thread. The callback is optional and runs on the same
-		// thread.
-		bool isSuccess = genesis.saveState (filePath);
+		// Saves synchronously on the calling thread, under the emulator thread's lock so no step
+		// runs mid-save. The callback is optional and runs on the same thread.
+		bool isSuccess;
+		lock (lockPhoenixObj)
+		{
+			isSuccess = genesis.saveState (filePath);
+		}
 
 		if (callback != null) {
 			callback(isSuccess);

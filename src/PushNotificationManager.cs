@@ -70,8 +70,9 @@ public class PushNotificationManager : MonoBehaviour
 		//Android
 		if (nativeNotification == null)
 		{
-			// The native class is bound once and reused for the cancel and clear calls.
-			nativeNotification = new AndroidJavaClass("net.caldeza.games.unity.plugins.pushnotification.NativeNotification");
+			// The native class is bound once and reused for the cancel and clear calls. It exists only
+			// on Android; elsewhere it stays null.
+			nativeNotification = Application.platform != RuntimePlatform.Android ? null : new AndroidJavaClass("net.caldeza.games.unity.plugins.pushnotification.NativeNotification");
 		}
 	}
 	
@@ -102,12 +103,12 @@ public class PushNotificationManager : MonoBehaviour
 			Delay = scheduledTime.ToLocalTime () - DateTime.Now.ToLocalTime(),
 			Title = title,
 			Message = message,
-			Sound = true,
-			Vibrate = true,
-			Light = true,
+			Sound = sound,
+			Vibrate = vibrate,
+			Light = lights,
 			SmallIcon = Assets.SimpleAndroidNotifications.NotificationIcon.Message,
 			SmallIconColor = new Color(0,0.5f,0),
-			LargeIcon = "app_icon"
+			LargeIcon = largeIcon
 		};
 
 		NotificationManager.SendCustom(notificationParams);

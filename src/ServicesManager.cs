@@ -116,7 +116,8 @@ public class ServicesManager : MonoBehaviour
 	public void SelfSignInCallBack(bool success)
 	{
         PhoenixDebug.Log("Silence Sign In : " + success, "");
-        SignInGenesisServer();
+        if (success)
+            SignInGenesisServer();
 	}
 
 	public bool IsUserSignIn()
@@ -168,8 +169,9 @@ public class ServicesManager : MonoBehaviour
 
 	void UpdateMyScore(LeaderboardScoreData scoreDatas)
 	{
-		// Leaderboard values are long; the cast to int drops anything beyond int range.
-		int score = (int)scoreDatas.PlayerScore.value;
+		// Leaderboard values are long; the cast to int drops anything beyond int range. A player
+		// with no entry yet counts as 0.
+		int score = scoreDatas.PlayerScore == null ? 0 : (int)scoreDatas.PlayerScore.value;
 		int hiScore = MyHighScore;
 		if(score > hiScore)
 		{
@@ -188,8 +190,8 @@ public class ServicesManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This toggles: with a recorded sign-in it signs out and passes false to the callback,
-	/// otherwise it signs in.
+	/// This toggles: with a recorded sign-in whose access token is still valid it signs out and
+	/// passes false to the callback, otherwise it signs in.
 	/// </summary>
 	public void PlatformSignin(System.Action<bool> UpdateButtonStatus)
 	{
@@ -239,7 +241,7 @@ public class ServicesManager : MonoBehaviour
 
 	void PlatformSigninAndroid()
 	{
-		if(hasSignedInBefore)
+		if(hasSignedInBefore && isAccessTokenValid())
 		{
             SignOut();
 			if(updateButtonStatusAction != null)
@@ -344,9 +346,10 @@ public class ServicesManager : MonoBehaviour
 
 	public IEnumerator checkInternetConnection(Action<bool> action)
 	{
-		// The ping gets two seconds; an unfinished ping or a negative time counts as offline.
+		// The ping gets two seconds; an unfinished ping or a negative time counts as offline. Ping
+		// takes an IP address only (no host name lookup): this is Google's public DNS.
 		float timeoutDuration = 2;
-		Ping ping = new Ping("google.com");
+		Ping ping = new Ping("8.8.8.8");
 		float timeout = Time.time + timeoutDuration;
 	    while(!ping.isDone && timeout > Time.time)
 	    {

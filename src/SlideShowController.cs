@@ -69,7 +69,7 @@ public class SlideShowController : MonoBehaviour
 		}
 	}
 	
-	void Destroy()
+	void OnDestroy()
 	{
 		if (this.videoController != null)
 		{
@@ -162,13 +162,13 @@ public class SlideShowController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// When the video finishes, it restarts from a stopped state and the slideshow is re-enabled.
+	/// When the video finishes, it stops and the slideshow is re-enabled; ShowNextSlide plays it
+	/// again after MAX_SLIDESHOW_COUNT slides.
 	/// </summary>
 	private void onMoviePlayEnd()
 	{
 		this.videoController.StopMovie();
 		this.isEnable = true;
-		this.videoController.PlayMovie();
 	}
 
 	private IEnumerator ShowNextSlide()

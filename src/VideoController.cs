@@ -39,7 +39,8 @@ public class VideoController : MonoBehaviour
 	{
 		PhoenixDebug.Log("OnVideoReady", "");
 		this.mediaPlayer.Play();
-        if (this.slideShowMovieRoot != null)
+        // Only the root of the current mode shows, as ChangeMode left it.
+        if (this.slideShowMovieRoot != null && Mode == VideoMode.SlideShow)
         {
             slideShowMovieRoot.SetActive(true);
         }
@@ -53,9 +54,9 @@ public class VideoController : MonoBehaviour
 
         GameManager managerHolder = FindObjectOfType<GameManager>();
 
-        // Movie sound plays only in slideshow mode with sound enabled; otherwise it is muted. A
-        // GameManager must exist in the scene.
-        if (Mode == VideoMode.SlideShow && managerHolder.SOUND_ENABLE == true)
+        // Movie sound plays only in highlight mode with sound enabled, as ChangeMode set it;
+        // otherwise it is muted under the scene music. A GameManager must exist in the scene.
+        if (Mode == VideoMode.Highlight && managerHolder.SOUND_ENABLE == true)
         {
             this.mediaPlayer.SetVolume(1.0f);
         }

@@ -147,7 +147,10 @@ public abstract class EngineTest : IDisposable
 			menu.prefabStartGame = start;
 			menu.prefabRemoveAds = Scenes.Dialog<DialogRemoveAds>();
 			menu.prefabDorbetorForever = Scenes.Dialog<DialogDorbetorForever>();
-			menu.prefabSubscribeNews = Scenes.Dialog<DialogSubscribeNews>();
+			// The newsletter's web view container is left empty on the prefab: it is found in the scene.
+			DialogSubscribeNews news = Scenes.Dialog<DialogSubscribeNews>();
+			news.mWebviewDorbetor = null;
+			menu.prefabSubscribeNews = news;
 		});
 	}
 }

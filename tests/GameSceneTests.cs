@@ -342,7 +342,7 @@ public class GameSceneTests : EngineTest
 		Find<DialogSettings>().OnOpenDialogClicked(Scenes.Dialog<DialogGraphicsSettings>());
 		DialogGraphicsSettings graphics = Find<DialogGraphicsSettings>();
 		string Cap() { graphics.OnButtonFPSCapPressed(); return graphics.mTxtGraphic.text; }
-		Assert.Equal(new[] { "FPS CAP: 3", "FPS CAP: 1", "FPS CAP: 2" }, new[] { Cap(), Cap(), Cap() });
+		Assert.Equal(new[] { "FPS CAP: 1", "FPS CAP: 2", "FPS CAP: 3" }, new[] { Cap(), Cap(), Cap() });
 		graphics.OnButtonPixelBoostPressed();
 		Assert.Equal(FilterMode.Bilinear, phoenix.mainTexture.texture.filterMode);
 		Assert.Equal("Pixel Boost: Off", graphics.mTxtPixelBoost.text);

@@ -37,7 +37,8 @@ public class MainMenuTests : EngineTest
 	}
 
 	// Start button: the menu preloads an interstitial once sign-in is settled; Start shows it at once
-	// and its dismissal opens the game with music and banner gone.
+	// and its dismissal opens the game with music and banner gone. Outside the menu an interstitial's
+	// dismissal still reaches its listeners.
 	[Fact]
 	public void StartShowsThePreloadedInterstitialThenPlays()
 	{
@@ -54,6 +55,13 @@ public class MainMenuTests : EngineTest
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 		EngineHost.RunFrames(10);
 		AssertPlaying();
+		int dismissed = 0;
+		ads.onActionInterstitialDismissedEvent += id => dismissed++;
+		ads.LoadInterstitial();
+		EngineHost.RunFrames(2);
+		ads.ShowInterstitial();
+		EngineHost.RunFrames(3);
+		Assert.Equal(1, dismissed);
 	}
 
 	// Start button with the interstitial used up: the loading-ad dialog waits for the next one; a
@@ -417,6 +425,22 @@ public class MainMenuTests : EngineTest
 		}
 	}
 
+	// The privacy policy in a web view container set on the dialog: its web view rect is found, and
+	// its loading icon hides once the page closes.
+	[Fact]
+	public void PrivacyPolicyInTheDialogsOwnWebview()
+	{
+		Open();
+		DialogSubscribeNews prefab = Scenes.Dialog<DialogSubscribeNews>();
+		Webview(prefab.mWebviewDorbetor);
+		DialogSubscribeNews dialog = (DialogSubscribeNews)Find<GameManager>().DIALOG_OPENER.OpenDialog(prefab);
+		EngineHost.Frame();
+		dialog.OnButtonShowPrivacyPolicyClicked();
+		Assert.NotNull(Field(dialog, "mWebviewRectTrans"));
+		Find<WebviewManager>().Hide();
+		Assert.False(MyUtilities.FindChildObject(dialog.mWebviewDorbetor, "IconLoading").activeSelf);
+	}
+
 	// Credits: the format filled with the four coloured names, then the version line.
 	[Fact]
 	public void Credits()
@@ -431,9 +455,10 @@ public class MainMenuTests : EngineTest
 			Find<DialogCredit>().contentText.text);
 	}
 
-	// The movie loads and plays with sound; a hard press switches to the highlight view and a
-	// release back; with no movie, a crossfaded slide every timePerPage + fadeTime, then the movie
-	// again after two; the animator's hooks play their sound and the music.
+	// The movie loads and plays muted under the menu music; a hard press switches to the highlight
+	// view and a release back; once the movie ends, a crossfaded slide every timePerPage + fadeTime,
+	// then the movie again after two; a highlight movie loads with its sound; the animator's hooks
+	// play their sound and the music; the destroyed slide show leaves the movie's events.
 	[Fact]
 	public void MovieSlideshowAndAnimatorHooks()
 	{
@@ -442,7 +467,7 @@ public class MainMenuTests : EngineTest
 		VideoController video = show.videoController;
 		MainMenuAnimator animator = Find<MainMenuAnimator>();
 		Assert.True(video.IsPlaying && (bool)Field(video.mediaPlayer, "playing"));
-		Assert.Equal(1f, Field(video.mediaPlayer, "volume"));
+		Assert.Equal(0f, Field(video.mediaPlayer, "volume"));
 		animator.EnableSlideShow();
 
 		TouchPressureHelper.TestSupported = true;
@@ -456,7 +481,9 @@ public class MainMenuTests : EngineTest
 		EngineHost.Frame();
 		Assert.Equal(VideoController.VideoMode.SlideShow, video.Mode);
 
-		video.mediaPlayer.OnVideoError(MediaPlayerCtrl.MEDIAPLAYER_ERROR.MEDIA_ERROR_IO, MediaPlayerCtrl.MEDIAPLAYER_ERROR.MEDIA_ERROR_UNKNOWN);
+		video.mediaPlayer.OnEnd();
+		EngineHost.Frame();
+		Assert.False(video.IsPlaying);
 		Sprite first = show.foregroundImage.sprite;
 		EngineHost.RunFor(5.4f);
 		Assert.Same(first, show.foregroundImage.sprite);
@@ -468,11 +495,19 @@ public class MainMenuTests : EngineTest
 		Assert.False(video.IsPlaying);
 		EngineHost.RunFor(5.5f);
 		Assert.True(video.IsPlaying);
+		video.mediaPlayer.OnVideoError(MediaPlayerCtrl.MEDIAPLAYER_ERROR.MEDIA_ERROR_IO, MediaPlayerCtrl.MEDIAPLAYER_ERROR.MEDIA_ERROR_UNKNOWN);
+		Assert.False(video.IsPlaying);
+		video.PlayMovie(VideoController.VideoMode.Highlight);
+		EngineHost.RunFrames(3);
+		Assert.Equal(1f, Field(video.mediaPlayer, "volume"));
 
 		animator.PlayFlySfx();
 		Assert.Contains(Find<AudioController>().gameObject.GetComponentsInChildren<AudioElement>(), e => e.IsPlaying && e.audioSource.clip == animator.flySfx);
 		animator.PlayMusic();
 		EngineHost.RunFor(1);
 		Assert.Same(animator.backgroundMusic, Find<AudioController>().audioSource.clip);
+		Object.Destroy(show.gameObject);
+		EngineHost.Frame();
+		Assert.Null(Field(video, "onMoviePlayEnd"));
 	}
 }

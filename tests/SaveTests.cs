@@ -227,7 +227,8 @@ public class SaveTests : EngineTest
 	}
 
 	// Save gates, in order: offline, not signed in, expired token (silent sign-in), an existing
-	// slot asks to overwrite; offline paid users save offline for the reconnect upload.
+	// slot asks to overwrite; offline paid users save offline for the reconnect upload, closing a
+	// loading dialog left open first.
 	[Fact]
 	public void SaveGatesInOrder()
 	{
@@ -260,7 +261,9 @@ public class SaveTests : EngineTest
 		EngineHost.Reachability = NetworkReachability.NotReachable;
 		Click(d, 0);
 		Assert.Equal(Key("_DIALOG_TITLE_SAVE_WITHOUT_INTERNET"), TopTitle());
+		DialogLoading busy = GameManager.mLoadingDialog = Find<GameManager>().CreateLoadingDialog("", "busy");
 		Yes();
+		Assert.False(busy);
 		Assert.True(Acc.HasLocalSaveForReconnect);
 		Assert.Equal(8 + 65536, new FileInfo(Slots.GetSlotPath(-1)).Length);
 		Assert.Equal(Key("_SAVE_COMPLETE"), Find<DialogConfirmation>().txtTitle.text);

@@ -190,14 +190,17 @@ public class SocialTests : EngineTest
 		}
 	}
 
-	// The required-sign-in prompt: Sign In signs in and keeps the pending purchase; a cancelled
-	// platform sign-in shows its error and drops it; Cancel drops it.
+	// The required-sign-in prompt: Sign In signs in and keeps the pending purchase, also for a player
+	// who signed in on an earlier run; a cancelled platform sign-in shows its error and drops it;
+	// Cancel drops it.
 	[Theory]
-	[InlineData(true, false)]
-	[InlineData(true, true)]
-	[InlineData(false, false)]
-	public void RequiredSignInSignsInOrDropsThePendingPurchase(bool yes, bool cancelled)
+	[InlineData(true, false, false)]
+	[InlineData(true, false, true)]
+	[InlineData(true, true, false)]
+	[InlineData(false, false, false)]
+	public void RequiredSignInSignsInOrDropsThePendingPurchase(bool yes, bool cancelled, bool signedBefore)
 	{
+		if (signedBefore) PlayerPrefs.SetInt("hasSignedInOnce", 1);
 		Open();
 		AccountManager.Instance.buyAfterLogin = true;
 		PlayGamesPlatform.CancelSignIn = cancelled;
@@ -212,18 +215,18 @@ public class SocialTests : EngineTest
 		Assert.Equal(cancelled, Shown("_DIALOG_CONTENT_SIGN_IN_ERROR_ANDROID"));
 	}
 
-	// A returning player's silent sign-in that fails goes on to ask the auth code, which fails: the
-	// game-server error shows and the loading dialog closes.
+	// A returning player's silent sign-in that fails stops there: no game-server login, no loading
+	// dialog, no error.
 	[Fact]
-	public void AuthCodeFailureShowsTheGameServerError()
+	public void FailedSilentSignInStopsQuietly()
 	{
 		Open();
 		PlayGamesPlatform.CancelSignIn = true;
 		ServicesManager services = ServicesManager.Instance;
 		services.SignIn(services.SelfSignInCallBack, true);
 		EngineHost.RunFrames(4);
-		Assert.True(Shown("_DIALOG_CONTENT_SIGN_IN_ERROR_GAME_SERVER"));
-		Assert.Null(GameManager.mLoadingDialog);
+		Assert.False(Shown("_DIALOG_CONTENT_SIGN_IN_ERROR_GAME_SERVER"));
+		Assert.Null(Object.FindObjectOfType<DialogLoading>());
 		Assert.False(AccountManager.Instance.IsAuthenticated);
 	}
 

@@ -202,13 +202,13 @@ public class UiPiecesTests : EngineTest
 		Assert.Equal(Dialog2Buttons.BackgroundColor.Blue, EnumParser.EnumDB["BackgroundColor.blue"]);
 	}
 
-	// Parsing is case-sensitive and caches nothing on failure; once cached, any case finds it.
+	// Parsing ignores case, as the cache key does, and caches nothing on failure.
 	[Fact]
 	public void EnumKeyCase()
 	{
-		Assert.Throws<ArgumentException>(() => EnumParser.ConvertToEnum(BgColor, "red"));
-		Assert.False(EnumParser.EnumDB.ContainsKey("BackgroundColor.red"));
-		Assert.Equal(Dialog2Buttons.BackgroundColor.Red, EnumParser.ConvertToEnum(BgColor, "Red"));
+		Assert.Throws<ArgumentException>(() => EnumParser.ConvertToEnum(BgColor, "Purple"));
+		Assert.False(EnumParser.EnumDB.ContainsKey("BackgroundColor.purple"));
+		Assert.Equal(Dialog2Buttons.BackgroundColor.Red, EnumParser.ConvertToEnum(BgColor, "red"));
 		Assert.Equal(Dialog2Buttons.BackgroundColor.Red, EnumParser.ConvertToEnum(BgColor, "rED"));
 	}
 

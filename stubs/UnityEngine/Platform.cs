@@ -243,9 +243,11 @@ namespace UnityEngine
 		readonly int m_Frame = Time.frameCount;
 		readonly double m_Start = Time.m_Real;
 		readonly bool m_Ok = EngineHost.Reachability != NetworkReachability.NotReachable;
+		readonly bool m_Ip;
 
-		public Ping(string address) { }
-		public bool isDone { get { return Time.frameCount > m_Frame; } }
+		// As on the device, only an IP address is pinged: a host name is not looked up and never answers.
+		public Ping(string address) { m_Ip = System.Net.IPAddress.TryParse(address, out _); }
+		public bool isDone { get { return m_Ip && Time.frameCount > m_Frame; } }
 		public int time { get { return isDone && m_Ok ? (int)((Time.m_Real - m_Start) * 1000) : -1; } }
 	}
 }

@@ -594,8 +594,10 @@ public class AdsManager : MonoBehaviour
 
     void onInterstitialShownEvent(string adUnitId)
     {
-        var mainMenuScene = GameObject.FindGameObjectWithTag("Canvas").GetComponent<MainMenuScene>();
-        mainMenuScene.SetMusicVolume(0);
+        // The menu music is muted and restored only while the main menu is loaded.
+        var mainMenuScene = GameObject.FindObjectOfType<MainMenuScene>();
+        if (mainMenuScene != null)
+            mainMenuScene.SetMusicVolume(0);
 		isInterstitialLoaded = false;
     }
 
@@ -607,8 +609,10 @@ public class AdsManager : MonoBehaviour
 
     void onInterstitialDismissedEvent(string adUnitId)
     {
-        var mainMenuScene = GameObject.FindGameObjectWithTag("Canvas").GetComponent<MainMenuScene>();
-        mainMenuScene.SetMusicVolume(1);
+        // The menu music is muted and restored only while the main menu is loaded.
+        var mainMenuScene = GameObject.FindObjectOfType<MainMenuScene>();
+        if (mainMenuScene != null)
+            mainMenuScene.SetMusicVolume(1);
         isInterstitialLoaded = false;
 
 
