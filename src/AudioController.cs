@@ -144,7 +144,7 @@ public class AudioController : MonoBehaviour, IAudioController
         }
         if (element == null)
         {
-            element = Instantiate(prefab) as AudioElement;
+            element = Instantiate(prefab);
             element.gameObject.transform.SetParent(gameObject.transform);
             elements.Add(element);
         }

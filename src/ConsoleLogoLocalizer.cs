@@ -23,7 +23,7 @@ public class ConsoleLogoLocalizer : MonoBehaviour {
 		consoleLogo.sprite = defaultLogo;
 		for(int i = 0; i < region.Length; i ++)
 		{
-			if(currentCountry.ToLower().ToString().Equals(region[i].countryCode.ToLower()))
+			if(currentCountry.ToLower().Equals(region[i].countryCode.ToLower()))
 				consoleLogo.sprite = region[i].logo;
 		}
 	}

@@ -459,7 +459,7 @@ public class DialogSaveLoad: BaseGameDialog
     private ButtonSaveSlot _AddButton(int slotIndex)
     {
         bool isExist = GameSave.Instance.IsExist(slotIndex);
-        ButtonSaveSlot btn = ((ButtonSaveSlot)Instantiate(mPrefabButton)).GetComponent<ButtonSaveSlot>();
+        ButtonSaveSlot btn = Instantiate(mPrefabButton).GetComponent<ButtonSaveSlot>();
         btn.transform.SetParent(mGroupSave, false);
         btn.SetData(slotIndex, GameSave.Instance.GetSlotModifyTime(slotIndex));
 		if (mIsSaveMode) {

@@ -102,7 +102,7 @@ public class DialogSubscribeNews : BaseGameDialog
     public void OnButtonShowPrivacyPolicyClicked()
     {
         string url = MyLocalizationManager.LoadKey("Privacy Policy");
-        var webViewManager = GameObject.FindObjectOfType<WebviewManager>() as WebviewManager;
+        var webViewManager = GameObject.FindObjectOfType<WebviewManager>();
 
         // Move to last sibling so the webview container draws above this dialog.
         mWebviewDorbetor.transform.SetAsLastSibling();

@@ -16,7 +16,7 @@ public class GameLogo_AutoSetNativeSize : MonoBehaviour {
 
 			float scale = 1.0f;
 
-			float aspect = ((float) Screen.width * 1.0f) / Screen.height ;
+			float aspect = (Screen.width * 1.0f) / Screen.height ;
 
 
 			// Screens at or below this width-to-height ratio get a 0.8 scale; 1920x1080 (about

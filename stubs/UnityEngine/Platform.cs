@@ -76,7 +76,7 @@ namespace UnityEngine
 					foreach (var kv in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)))
 					{
 						string v = kv.Value.Substring(2);
-						d[kv.Key] = kv.Value[0] == 'i' ? int.Parse(v, CultureInfo.InvariantCulture) : kv.Value[0] == 'f' ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+						d[kv.Key] = kv.Value[0] == 'i' ? int.Parse(v, CultureInfo.InvariantCulture) : kv.Value[0] == 'f' ? float.Parse(v, CultureInfo.InvariantCulture) : v;
 					}
 				return d;
 			}
