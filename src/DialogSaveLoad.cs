@@ -446,7 +446,6 @@ public class DialogSaveLoad: BaseGameDialog
 	/// </summary>
 	private void _RefreshTime()
 	{
-		ButtonSaveSlot[] listBtn = mGroupSave.GetComponents<ButtonSaveSlot> ();
 		for(int i = 0 ; i < mListButton.Count; ++i)
 		{
 			if(mListButton[i] != null)

@@ -124,7 +124,7 @@ public class DialogStartGame : BaseGameDialog {
         // Clearing the flag makes later load clicks open the save dialog directly. This also
         // applies when the player picked Continue after a failed sync.
         AccountManager.Instance.IsSaveSyncing = false;
-        DialogSaveLoad dialog = (DialogSaveLoad) gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSaveLoad, "load");
+        gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSaveLoad, "load");
         
     }
 

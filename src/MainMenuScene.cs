@@ -372,7 +372,7 @@ public class MainMenuScene : BaseGameScene
 
     void onClickSyncSave(string data)
     {
-        DialogSaveLoad saveLoad = (DialogSaveLoad)gameManager.DIALOG_OPENER.OpenDialog(prefabSaveLoad, "uploadLocalSave");
+        gameManager.DIALOG_OPENER.OpenDialog(prefabSaveLoad, "uploadLocalSave");
     }
 
     /// <summary>
@@ -518,9 +518,6 @@ public class MainMenuScene : BaseGameScene
 
     void DisplayDebugText()
     {
-        string country = AccountManager.Instance.Country;
-        string language = AccountManager.Instance.Language;
-
         GameObject button = GameObject.Find("ButtonStart");
 
         foreach (Transform t in button.transform)
@@ -542,7 +539,7 @@ public class MainMenuScene : BaseGameScene
     public void OnBtnEmailClicked()
     {
         _analyticsManager.EmulationBoot();
-        DialogSendMessage dialogSendMessage = (DialogSendMessage)gameManager.DIALOG_OPENER.OpenDialog(prefabEmail);
+        gameManager.DIALOG_OPENER.OpenDialog(prefabEmail);
     }
 
     /// <summary>
@@ -622,11 +619,6 @@ public class MainMenuScene : BaseGameScene
         if (GameSave.Instance.CountSave > 0)
         {
             gameManager.DIALOG_OPENER.OpenDialog(prefabStartGame);
-
-            for (int i = 0; i <= 2; i++)
-            {
-                long timeSave = GameSave.Instance.GetSlotModifyTime(i);
-            }
         }
         else
         {
@@ -1092,17 +1084,11 @@ public class MainMenuScene : BaseGameScene
     /// <summary>
     /// The reply is one of three kinds. Empty means the purchase could not be made. Text containing
     /// "ERROR:" is shown as it stands. Anything else is a payment id. The role upgrade waits until
-    /// the player confirms the success dialog, which passes the id on as confirmData. selectedSku
-    /// is read before it is cleared.
+    /// the player confirms the success dialog, which passes the id on as confirmData.
     /// </summary>
     void _OnCheckPayment(string msg)
     {
         PhoenixDebug.Log("TPX - _OnCheckPayment CALLED - PAYMENT ID: " + msg);
-        bool isSubscription = false;
-        if (iapManager.selectedSku.Sku == "RemoveAdsAllGames")
-        {
-            isSubscription = true;
-        }
         iapManager.selectedSku = null;
         if (string.IsNullOrEmpty(msg))
         {

@@ -318,7 +318,7 @@ public class PlayGameScene : BaseGameScene
 
 	public void OnBtnEmailClicked()
 	{
-		DialogSendMessage dialog = (DialogSendMessage)gameManager.DIALOG_OPENER.OpenDialog(prefabEmail);
+		gameManager.DIALOG_OPENER.OpenDialog(prefabEmail);
 	}
 	
 	public AdsManager GetAdsManager() {

@@ -123,7 +123,7 @@ public class AdsManager : MonoBehaviour
         FyberCallback.AdStarted += OnAdStarted;
         FyberCallback.AdFinished += OnAdFinished;
 
-        Settings settings = Fyber
+        Fyber
           .With(Configuration.FyberAppId)
           .WithSecurityToken(Configuration.FyberSecurityToken)
           .Start();
