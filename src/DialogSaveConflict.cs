@@ -24,7 +24,7 @@ public class DialogSaveConflict : BaseGameDialog
         // Each group is topped up to three children and only the new buttons are listed. A group
         // that already has children leaves its list shorter than three, and indexing in OnEnable
         // then fails.
-        while (mGroupCloud.childCount < 3)
+        while (mGroupCloud.childCount < GameSave.MAX_SLOT)
         {
             GameObject obj = Instantiate(mPrefabButton);
             obj.transform.SetParent(mGroupCloud, false);
@@ -32,7 +32,7 @@ public class DialogSaveConflict : BaseGameDialog
         }
 
         mListDeviceSave = new List<ButtonSaveSlot>();
-        while (mGroupDevice.childCount < 3)
+        while (mGroupDevice.childCount < GameSave.MAX_SLOT)
         {
             GameObject obj = Instantiate(mPrefabButton);
             obj.transform.SetParent(mGroupDevice, false);
@@ -45,7 +45,7 @@ public class DialogSaveConflict : BaseGameDialog
         AccountManager accountManager = AccountManager.Instance;
         GameSave gameSave = AccountManager.Instance.GameSaveManager;
 
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < GameSave.MAX_SLOT; ++i)
         {
             ButtonSaveSlot cloudSlot = mListCloudSave[i];
 
@@ -90,7 +90,7 @@ public class DialogSaveConflict : BaseGameDialog
     int _CountChoice()
     {
         int count = 0;
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < GameSave.MAX_SLOT; ++i)
         {
             if (mListCloudSave[i].IsCheck)
             {
@@ -107,7 +107,7 @@ public class DialogSaveConflict : BaseGameDialog
 
     void _RefreshButtonOK()
     {
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < GameSave.MAX_SLOT; ++i)
         {
             if (mListCloudSave[i].IsCheck || mListDeviceSave[i].IsCheck)
             {
@@ -127,7 +127,7 @@ public class DialogSaveConflict : BaseGameDialog
 
     public void OnClickClose()
     {
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < GameSave.MAX_SLOT; ++i)
         {
             mListCloudSave[i].Button.onClick.RemoveAllListeners();
             mListDeviceSave[i].Button.onClick.RemoveAllListeners();
@@ -138,10 +138,10 @@ public class DialogSaveConflict : BaseGameDialog
 
     public void OnClickOK()
     {
-        bool[] cloudIsChecks = new bool[3];
-        bool[] deviceIsChecks = new bool[3];
+        bool[] cloudIsChecks = new bool[GameSave.MAX_SLOT];
+        bool[] deviceIsChecks = new bool[GameSave.MAX_SLOT];
 
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < GameSave.MAX_SLOT; ++i)
         {
             cloudIsChecks[i] = mListCloudSave[i].IsCheck;
             deviceIsChecks[i] = mListDeviceSave[i].IsCheck;

@@ -436,7 +436,7 @@ public class DialogSaveLoad: BaseGameDialog
 			}
 		}
 		mListButton.Clear();
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < GameSave.MAX_SLOT; i++) {
 			mListButton.Add (_AddButton (i));
 		}
 	}

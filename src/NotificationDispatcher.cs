@@ -16,7 +16,7 @@ public class NotificationDispatcher
 	
 	static int[] repeatIntervals_TEST = new int[]{30, 30, 30, 30, 30 ,30, 30}; //30 seconds
 	static int[] repeatIntervals_QA = new int[]{1 * 60, 5 * 60, 5 * 60, 5 * 60, 5 * 60, 5 * 60, 5 * 60}; //1 minute, 5 minutes
-	static int[] repeatIntervals_RELEASE = new int[]{1 * 60 * 60, 2 * 24 * 60 * 60, 3 * 24 * 60 * 60, 7 * 24 * 60 * 60, 14 * 24 * 60 * 60, 30 * 24 * 60 * 60, (30 + 15) * 24 * 60 * 60}; //1 hour, 2 days, 3 days, 1 week, 2 weeks, 1 month, 1.5 month
+	static int[] repeatIntervals_RELEASE = new int[]{HOUR, 2 * DAY, 3 * DAY, 7 * DAY, 14 * DAY, 30 * DAY, (30 + 15) * DAY}; //1 hour, 2 days, 3 days, 1 week, 2 weeks, 1 month, 1.5 month
 	const int HOUR = 60 * 60;
 	const int DAY = 60 * 60 * 24;
 	

@@ -80,8 +80,8 @@ public class PlayGameScene : BaseGameScene
 			GameSave.Instance.CurFilePath = null;
 		}
 			
-		// -1 is SleepTimeout.NeverSleep, which keeps the screen on during play.
-		Screen.sleepTimeout = -1;
+		// Keeps the screen on during play.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		TouchManager.ControlsEnabled = true;
 		TouchManager.Instance.enableControlsOnTouch = true;
 
