@@ -12,10 +12,10 @@ public class DialogCredit : BaseGameDialog
         // GetCredits is a format string whose {0} to {3} take publisher, developer, team and QA,
         // in that order.
         string publisher = "<color=#3FA3F8>" + MyLocalizationManager.LoadKey("_CREDITS_PUBLISHER") + "</color>";
-        string developerKey = "<color=#3FA3F8>" + MyLocalizationManager.LoadKey("_CREDITS_DEVELOPER") + "</color>";
+        string developer = "<color=#3FA3F8>" + MyLocalizationManager.LoadKey("_CREDITS_DEVELOPER") + "</color>";
         string CaldeZaTeam = "<color=#3FA3F8>" + MyLocalizationManager.LoadKey("_CREDITS_CALDEZA_TEAM") + "</color>";
         string SOEQA = "<color=#3FA3F8>" + MyLocalizationManager.LoadKey("_CREDITS_SOE_QA") + "</color>";
-        contentText.text = string.Format(MyLocalizationManager.GetCredits(), publisher, developerKey, CaldeZaTeam, SOEQA);
+        contentText.text = string.Format(MyLocalizationManager.GetCredits(), publisher, developer, CaldeZaTeam, SOEQA);
     }
 
     void Start()

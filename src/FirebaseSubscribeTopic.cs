@@ -68,22 +68,22 @@ public class FirebaseSubscribeTopic
         if (!NofiticationPermission.AllowNotification) return;
         
         // Other platforms keep this empty, giving a topic like "App_Version__<build>".
-        string osAndroid = string.Empty;
+        string osName = string.Empty;
         
         switch (Application.platform)
         {
             case RuntimePlatform.Android:
-                osAndroid = "Android";
+                osName = "Android";
                 break;
             case RuntimePlatform.IPhonePlayer:
-                osAndroid = "Ios";
+                osName = "Ios";
                 break;
             default:
                 break;
         }
 
         // e.g. "App_Version_Android_<build>" on Android.
-        string topic = EnumCollection.SubscribedTopic.App_Version.ToString () + "_" + osAndroid + "_" + GetBuildVersion ();
+        string topic = EnumCollection.SubscribedTopic.App_Version.ToString () + "_" + osName + "_" + GetBuildVersion ();
         
         if (!SubscribedAppVersionTopic.Equals (topic))
         {
