@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test starts from an unloaded world with PlayerPrefs and the data folder emptied. One data
-// folder serves the whole run, since the first commit's static caches keep paths under it.
+// folder serves the whole run, since the game's static caches keep paths under it.
 public abstract class EngineTest : IDisposable
 {
 	static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);

@@ -16,7 +16,7 @@ public class UiPiecesTests : EngineTest
 	static Sprite NewSprite(float w, float h) { return Sprite.Create(null, new Rect(0, 0, w, h), Vector2.zero); }
 	static AudioClip Clip(float seconds) { return AudioClip.Create("clip", (int)(seconds * 1000), 1, 1000, false); }
 
-	// GameCore as its prefab would hold it (prefab edits what these jobs need), under the splash.
+	// GameCore as its prefab would hold it (prefab edits what these tests need), under the splash.
 	static GameObject Splash(Action<GameObject> prefab = null)
 	{
 		GameObject core = Scenes.BuildGameCore();
