@@ -54,7 +54,7 @@ public static class Scenes
 				continue;
 			GameObject child = new GameObject(f.Name);
 			child.transform.SetParent(root.transform);
-			f.SetValue(dialog, t == typeof(GameObject) ? child : (object)child.AddComponent(t));
+			f.SetValue(dialog, t == typeof(GameObject) ? child : child.AddComponent(t));
 		}
 		return dialog;
 	}

@@ -71,7 +71,7 @@ public abstract class EngineTest : IDisposable
 			Type t = f.FieldType;
 			if (t != typeof(GameObject) && t.Namespace != "UnityEngine.UI" || t.IsAbstract || f.GetValue(m) != null) continue;
 			GameObject c = Child(root, f.Name);
-			f.SetValue(m, t == typeof(GameObject) ? c : (object)c.AddComponent(t));
+			f.SetValue(m, t == typeof(GameObject) ? c : c.AddComponent(t));
 		}
 	}
 
